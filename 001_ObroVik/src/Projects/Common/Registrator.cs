@@ -26,7 +26,7 @@ namespace ObroVik.Projects.Common
 
 			private DTEWindow(EnvDTE.DTE dte)
 			{
-				this.handle = new IntPtr(dte.MainWindow.HWnd);
+				this.handle = new IntPtr((int)dte.MainWindow.HWnd);
 			}
 
 			public IntPtr Handle
@@ -902,7 +902,7 @@ namespace ObroVik.Projects.Common
 						progressForm.ProgressLabel.Text = "The '" + this.project.Name + "' project is being " + (this.buildMode == BuildMode.Register ? "registered" : "unregistered") + "...";
 						// Parenting the progress form to the IDE main window keeps it above that
 						// window.
-						Registrator.SetWindowLong(progressForm.Handle, this.GWL_HWNDPARENT, project.DTE.MainWindow.HWnd);
+						Registrator.SetWindowLong(progressForm.Handle, this.GWL_HWNDPARENT, (int)project.DTE.MainWindow.HWnd);
 						progressForm.Show();
 						progressForm.Progress.Value += 1;
 						progressForm.Update();

@@ -161,7 +161,7 @@ namespace ObroVik.Projects.Common{
 				return false;
 
 			// We verify the visibility of the type.
-			return System.Runtime.InteropServices.Marshal.IsTypeVisibleFromCom(type);
+			return Utilities.IsTypeVisibleFromCom(type);
 		}
 
 		/// <summary>
@@ -1234,7 +1234,7 @@ namespace ObroVik.Projects.Common{
 
 		internal static string GetOBDELIXProductBinDirectory(){
 			
-			using(OBDELIXRegistry regKey = OBDELIXRegistry.LocalMachine.OpenKey(@"SOFTWARE\Microsoft\.NETFramework\AssemblyFolders\Add-in Express 2010 for Internet Explorer", false)){
+			using(OBDELIXRegistry regKey = OBDELIXRegistry.LocalMachine.OpenKey(@"SOFTWARE\Microsoft\.NETFramework\v2.0.50727\AssemblyFoldersEx\Add-in Express 2010 for Internet Explorer", false)){
 				if(regKey.CurrentKey != null)
 					return (string)regKey.CurrentKey.GetValue(string.Empty, "");
 			}

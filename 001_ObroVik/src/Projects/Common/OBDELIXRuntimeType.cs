@@ -1,0 +1,11 @@
+using System;
+
+namespace ObroVik.Projects.Common
+{
+	public enum OBDELIXRuntimeType
+	{
+		Unknown = 0,
+		VSTOCompatible = 1,
+		InternetExplorer = 2
+	}
+}

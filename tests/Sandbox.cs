@@ -1,0 +1,149 @@
+extern alias PelteLorExe;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Security.Tests
+{
+	/// <summary>
+	/// A machine of the tests' own: Mono keeps the local machine's registry under
+	/// MONO_REGISTRY_PATH (set here, before anything reads the registry) and the current user's
+	/// under $HOME (set by tests.runsettings). Each test starts from empty stores.
+	/// </summary>
+	public abstract class Sandbox : IDisposable
+	{
+		static readonly string machineStore = Path.Combine(Path.GetTempPath(), "security-tests-registry");
+
+		static Sandbox()
+		{
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", machineStore);
+		}
+
+		protected readonly string Root;
+
+		protected Sandbox()
+		{
+			ClearKeys(Registry.LocalMachine);
+			ClearKeys(Registry.CurrentUser);
+			ClearKeys(Registry.ClassesRoot);
+			Root = Path.Combine(Path.GetTempPath(), "security-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Root);
+		}
+
+		static void ClearKeys(RegistryKey hive)
+		{
+			foreach (string name in hive.GetSubKeyNames())
+				hive.DeleteSubKeyTree(name);
+		}
+
+		public virtual void Dispose()
+		{
+			try { Directory.Delete(Root, true); } catch { }
+		}
+
+		protected static string TestBin
+		{
+			get { return Path.GetDirectoryName(new Uri(typeof(Sandbox).Assembly.CodeBase).LocalPath); }
+		}
+
+		/// <summary>
+		/// A product folder as the installer leaves it: Bin holds the built Visual Studio assembly
+		/// with what it needs, Sources\ADXIE the listed sources.
+		/// </summary>
+		protected string MakeProductFolder(IEnumerable<string> sources)
+		{
+			string product = Path.Combine(Root, "Product");
+			string bin = Path.Combine(product, "Bin");
+			Directory.CreateDirectory(bin);
+			foreach (string dll in Directory.GetFiles(TestBin, "*.dll"))
+				if (!Path.GetFileName(dll).StartsWith("xunit") && !Path.GetFileName(dll).StartsWith("Security.Tests"))
+					File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
+			foreach (string source in sources)
+			{
+				string file = Path.Combine(Path.Combine(product, "Sources/ADXIE"), source.Replace('\\', '/'));
+				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				File.WriteAllText(file, "// " + source);
+			}
+			return product;
+		}
+
+		protected static int RunPelteLor(params string[] args)
+		{
+			MethodInfo main = typeof(PelteLorExe::PelteLor.MainClass).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+			return (int)main.Invoke(null, new object[] { args });
+		}
+	}
+
+	/// <summary>
+	/// The user at the screen: answers each dialog that opens while an action runs.
+	/// </summary>
+	public static class User
+	{
+		/// <summary>
+		/// Runs action; each form that shows meanwhile goes to answer, once. Returns the forms seen.
+		/// </summary>
+		public static List<Form> Answering(Action action, Action<Form> answer)
+		{
+			List<Form> seen = new List<Form>();
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+					if (form.Visible && !seen.Contains(form))
+					{
+						seen.Add(form);
+						answer(form);
+					}
+			};
+			timer.Start();
+			try { action(); }
+			finally { timer.Dispose(); }
+			return seen;
+		}
+
+		static IEnumerable<Form> Cast(this FormCollection forms)
+		{
+			foreach (Form form in forms)
+				yield return form;
+		}
+
+		/// <summary>
+		/// Clicks the button with this text, as a user would.
+		/// </summary>
+		public static void Click(Control parent, string text)
+		{
+			Button button = Find<Button>(parent, text);
+			Assert.True(button != null, "no button '" + text + "' on " + parent.Text);
+			button.PerformClick();
+		}
+
+		public static T Find<T>(Control parent, string text) where T : Control
+		{
+			foreach (Control control in parent.Controls)
+			{
+				if (control is T && control.Text.Replace("&", "") == text)
+					return (T)control;
+				T inner = Find<T>(control, text);
+				if (inner != null)
+					return inner;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The text a message box shows.
+		/// </summary>
+		public static string MessageOf(Form box)
+		{
+			FieldInfo field = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+			return field == null ? box.Text : (string)field.GetValue(box);
+		}
+	}
+}
