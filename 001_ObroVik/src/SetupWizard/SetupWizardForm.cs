@@ -1040,7 +1040,7 @@ namespace ObroVik.SetupWizard
 
             private DTEWindow(DTE dte)
             {
-                this.handle = new IntPtr(dte.MainWindow.HWnd);
+                this.handle = new IntPtr((int)dte.MainWindow.HWnd);
             }
 
             public IntPtr Handle

@@ -1531,7 +1531,7 @@ namespace ObroVik.IE.Wizard
                 {
 					// Bootstrapper items are the list's keys, the product codes, taken in sorted
 					// key order.
-					TaskItem[] items = new TaskItem[this.prerequisitesList.Count];
+					Microsoft.Build.Utilities.TaskItem[] items = new Microsoft.Build.Utilities.TaskItem[this.prerequisitesList.Count];
 
 					GenerateBootstrapper bootstrapper = new GenerateBootstrapper();
 					bootstrapper.ApplicationName = productNameTbx.Text;
@@ -1540,7 +1540,7 @@ namespace ObroVik.IE.Wizard
 					bootstrapper.Culture = culture;
 					for (int i = 0; i < this.prerequisitesList.Count; i++)
 					{
-						items[i] = new TaskItem((string)this.prerequisitesList.GetKeyList()[i]);
+						items[i] = new Microsoft.Build.Utilities.TaskItem((string)this.prerequisitesList.GetKeyList()[i]);
 					}
 					bootstrapper.BootstrapperItems = items;
 
@@ -2258,7 +2258,6 @@ namespace ObroVik.IE.Wizard
 			this.tbPassword.CutCopyMaskFormat = System.Windows.Forms.MaskFormat.ExcludePromptAndLiterals;
 			this.tbPassword.Location = new System.Drawing.Point(118, 218);
 			this.tbPassword.Name = "tbPassword";
-			this.tbPassword.PromptChar = '*';
 			this.tbPassword.Size = new System.Drawing.Size(321, 20);
 			this.tbPassword.TabIndex = 13;
 			this.tbPassword.UseSystemPasswordChar = true;
