@@ -20,12 +20,7 @@ namespace Security.Tests
 		public PelteLorTests()
 		{
 			Registry.LocalMachine.CreateSubKey(Folders).Close();
-			product = MakeProductFolder(PelteLorSources());
-		}
-
-		static string[] PelteLorSources()
-		{
-			return (string[])typeof(PelteLorExe::PelteLor.MainClass).Assembly.GetType("PelteLor.InstallWorkflow").GetField("obdelixSourceFiles").GetValue(null);
+			product = MakeProductFolder(ProductSources);
 		}
 
 		[Fact]

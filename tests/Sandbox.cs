@@ -73,6 +73,23 @@ namespace Security.Tests
 			return product;
 		}
 
+		/// <summary>
+		/// Visual Studio of this version set up on the machine, and the product installed for it
+		/// by the installer's helper.
+		/// </summary>
+		protected string InstallFor(string version)
+		{
+			VisualStudio.Machine.Setup(version, Path.Combine(Root, "VS" + version));
+			string product = MakeProductFolder(ProductSources);
+			Assert.Equal(0, RunPelteLor("Install", product, version == "8.0" ? "1" : "0", version == "9.0" ? "1" : "0", version == "10.0" ? "1" : "0"));
+			return product;
+		}
+
+		protected static string[] ProductSources
+		{
+			get { return (string[])typeof(PelteLorExe::PelteLor.MainClass).Assembly.GetType("PelteLor.InstallWorkflow").GetField("obdelixSourceFiles").GetValue(null); }
+		}
+
 		protected static int RunPelteLor(params string[] args)
 		{
 			MethodInfo main = typeof(PelteLorExe::PelteLor.MainClass).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);

@@ -11,7 +11,10 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml;
 using EnvDTE;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
 using ObroVik.Projects.Common;
+using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
 namespace ObroVik.IE.Wizard
 {
@@ -325,7 +328,7 @@ namespace ObroVik.IE.Wizard
             {
                 // This needs the DTE from Initialize. Before that, or if the DTE was not obtained,
                 // application is null and the getter throws.
-                return new IntPtr(application.MainWindow.HWnd);
+                return new IntPtr((int)application.MainWindow.HWnd);
             }
         }
 

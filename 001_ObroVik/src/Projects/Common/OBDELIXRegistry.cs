@@ -5,7 +5,8 @@ namespace ObroVik.Projects.Common
 {
 	/// <summary>
 	/// Registry wrapper. CurrentKey is null when the key does not exist, so callers test it
-	/// instead of catching. The hive roots are shared and are never closed by Dispose.
+	/// instead of catching. The hive roots are shared and are never closed by Dispose. Key names
+	/// are taken without a trailing backslash, so one key has one name.
 	/// </summary>
 	public class OBDELIXRegistry : IDisposable
 	{
@@ -31,12 +32,12 @@ namespace ObroVik.Projects.Common
 
 		public OBDELIXRegistry OpenKey(string name, bool writable)
 		{
-			return new OBDELIXRegistry(this.currentKey == null ? null : this.currentKey.OpenSubKey(name, writable), true);
+			return new OBDELIXRegistry(this.currentKey == null ? null : this.currentKey.OpenSubKey(name.TrimEnd('\\'), writable), true);
 		}
 
 		public OBDELIXRegistry CreateKey(string name)
 		{
-			return new OBDELIXRegistry(this.currentKey == null ? null : this.currentKey.CreateSubKey(name), true);
+			return new OBDELIXRegistry(this.currentKey == null ? null : this.currentKey.CreateSubKey(name.TrimEnd('\\')), true);
 		}
 
 		public static OBDELIXRegistry OpenSubKey(OBDELIXRegistry parent, string name, bool writable)
