@@ -16,13 +16,21 @@ namespace Security.Tests
 	/// MONO_REGISTRY_PATH (set here, before anything reads the registry) and the current user's
 	/// under $HOME (set by tests.runsettings). Each test starts from empty stores.
 	/// </summary>
-	public abstract class Sandbox : IDisposable
+	public abstract class Sandbox
 	{
 		static readonly string machineStore = Path.Combine(Path.GetTempPath(), "security-tests-registry");
+		static readonly string folders = Path.Combine(Path.GetTempPath(), "security-tests");
 
+		/// <summary>
+		/// A test's folders stay until the next run: an assembly loaded from one (as the installer
+		/// loads the product's) stays loaded for the run, and later loads of the same assembly
+		/// get that one.
+		/// </summary>
 		static Sandbox()
 		{
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", machineStore);
+			if (Directory.Exists(folders))
+				Directory.Delete(folders, true);
 		}
 
 		protected readonly string Root;
@@ -32,7 +40,7 @@ namespace Security.Tests
 			ClearKeys(Registry.LocalMachine);
 			ClearKeys(Registry.CurrentUser);
 			ClearKeys(Registry.ClassesRoot);
-			Root = Path.Combine(Path.GetTempPath(), "security-" + Guid.NewGuid().ToString("N"));
+			Root = Path.Combine(folders, Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Root);
 		}
 
@@ -40,11 +48,6 @@ namespace Security.Tests
 		{
 			foreach (string name in hive.GetSubKeyNames())
 				hive.DeleteSubKeyTree(name);
-		}
-
-		public virtual void Dispose()
-		{
-			try { Directory.Delete(Root, true); } catch { }
 		}
 
 		protected static string TestBin
