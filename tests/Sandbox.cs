@@ -67,6 +67,7 @@ namespace Security.Tests
 			foreach (string dll in Directory.GetFiles(TestBin, "*.dll"))
 				if (!Path.GetFileName(dll).StartsWith("xunit") && !Path.GetFileName(dll).StartsWith("Security.Tests"))
 					File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
+			CopyFolder(Path.Combine(TestBin, "Product"), product);
 			foreach (string source in sources)
 			{
 				string file = Path.Combine(Path.Combine(product, "Sources/ADXIE"), source.Replace('\\', '/'));
@@ -80,17 +81,32 @@ namespace Security.Tests
 		/// Visual Studio of this version set up on the machine, and the product installed for it
 		/// by the installer's helper.
 		/// </summary>
-		protected string InstallFor(string version)
+		protected string InstallFor(params string[] versions)
 		{
-			VisualStudio.Machine.Setup(version, Path.Combine(Root, "VS" + version));
+			foreach (string version in versions)
+				VisualStudio.Machine.Setup(version, Path.Combine(Root, "VS" + version));
 			string product = MakeProductFolder(ProductSources);
-			Assert.Equal(0, RunPelteLor("Install", product, version == "8.0" ? "1" : "0", version == "9.0" ? "1" : "0", version == "10.0" ? "1" : "0"));
+			Assert.Equal(0, RunPelteLor("Install", product, Flag(versions, "8.0"), Flag(versions, "9.0"), Flag(versions, "10.0")));
 			return product;
+		}
+
+		static string Flag(string[] versions, string version)
+		{
+			return Array.IndexOf(versions, version) >= 0 ? "1" : "0";
 		}
 
 		protected static string[] ProductSources
 		{
 			get { return (string[])typeof(PelteLorExe::PelteLor.MainClass).Assembly.GetType("PelteLor.InstallWorkflow").GetField("obdelixSourceFiles").GetValue(null); }
+		}
+
+		static void CopyFolder(string from, string to)
+		{
+			foreach (string folder in Directory.GetDirectories(from))
+				CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from))
+				File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
 		}
 
 		protected static int RunPelteLor(params string[] args)

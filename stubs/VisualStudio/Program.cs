@@ -15,7 +15,9 @@ namespace VisualStudio
 			"devenv setup <version> <folder>\n" +
 			"devenv <version> about\n" +
 			"devenv <version> menu <solution> <project>[,<project>...]\n" +
-			"devenv <version> run <solution> <project> <Register|Unregister|Publish|CreateSetup|command id>\n";
+			"devenv <version> run <solution> <project> <Register|Unregister|Publish|CreateSetup|command id>\n" +
+			"devenv <version> new <ADXIEModule|ADXIEBar|ADXIEToolbar> <project name> <location>\n" +
+			"devenv <version> add <solution> <project> <ADXIEModule|ADXIEBar|ADXIEToolbar|ADXIESharedMemory> <file name>\n";
 
 		[STAThread]
 		public static int Main(string[] args)
@@ -66,6 +68,11 @@ namespace VisualStudio
 									Console.WriteLine("The command " + args[4] + " is disabled.");
 							shell.Dte.ExecuteCommand("File.SaveAll", string.Empty);
 							return 0;
+						case "new":
+							return Finish(shell, shell.NewProject(args[2], args[3], args[4]));
+						case "add":
+							shell.OpenSolution(args[2]);
+							return Finish(shell, shell.AddItem(args[3], args[4], args[5]));
 					}
 				}
 				Console.Error.Write(Usage);
@@ -76,6 +83,21 @@ namespace VisualStudio
 				Console.Error.WriteLine(ex.Message);
 				return 1;
 			}
+		}
+
+		/// <summary>
+		/// The wizard's answer; what it made is saved, and the files it opened are listed.
+		/// </summary>
+		private static int Finish(Shell shell, EnvDTE.wizardResult result)
+		{
+			Console.WriteLine("The wizard answered " + result + ".");
+			if (result != EnvDTE.wizardResult.wizardResultSuccess)
+				return 1;
+			shell.Dte.ExecuteCommand("File.SaveAll", string.Empty);
+			Console.WriteLine("Solution: " + shell.Dte.Solution.FullName);
+			foreach (string document in shell.Dte.OpenedDocuments)
+				Console.WriteLine("Opened: " + document);
+			return 0;
 		}
 
 		private static uint Command(string pick)

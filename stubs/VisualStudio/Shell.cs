@@ -35,6 +35,8 @@ namespace VisualStudio
 			this.mainForm = new Form();
 			this.mainForm.Text = "Microsoft Visual Studio " + version;
 			this.mainForm.ShowInTaskbar = false;
+			this.mainForm.StartPosition = FormStartPosition.CenterScreen;
+			this.mainForm.Size = new System.Drawing.Size(800, 600);
 			this.mainForm.Show();
 			this.dte = new Dte(version, this.mainForm);
 			AppDomain.CurrentDomain.AssemblyResolve += this.ResolveFromPackageFolders;
@@ -165,6 +167,82 @@ namespace VisualStudio
 			if (hr < 0)
 				Marshal.ThrowExceptionForHR(hr);
 			return true;
+		}
+
+		/// <summary>
+		/// Visual Studio's InstallDir, from the registry.
+		/// </summary>
+		public string InstallDir
+		{
+			get
+			{
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(this.dte.RegistryRoot))
+					return (string)key.GetValue("InstallDir");
+			}
+		}
+
+		/// <summary>
+		/// File, New Project: the wizard of Extensibility Projects\&lt;wizard&gt;.vsz makes the
+		/// project in location\name, in a new solution of that name beside it.
+		/// </summary>
+		public EnvDTE.wizardResult NewProject(string wizard, string name, string location)
+		{
+			string vsz = Path.Combine(Path.Combine(this.InstallDir, "Extensibility Projects"), wizard + ".vsz");
+			List<object> context = new List<object>(new object[] {
+				"{0F90E1D0-4999-11D1-B6D1-00A0C90F2744}", name, Path.Combine(Path.GetFullPath(location), name), this.InstallDir, true, name, false});
+			if (this.dte.Version != "8.0")
+				context.Add(this.dte.Version == "9.0" ? "3.5" : "4.0");
+			return this.RunWizard(vsz, context.ToArray());
+		}
+
+		/// <summary>
+		/// Project, Add New Item: the wizard of the .vsz in the product's folder of the project
+		/// language's item templates adds the item (a file name) to the project.
+		/// </summary>
+		public EnvDTE.wizardResult AddItem(string projectName, string wizard, string itemName)
+		{
+			Project project = (Project)this.dte.Solution.Projects.Item(projectName);
+			string templates;
+			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(this.dte.RegistryRoot + @"\Projects\" + project.Kind))
+				templates = (string)key.GetValue("ItemTemplatesDir");
+			string vsz = Path.Combine(Path.Combine(templates, "ObroVikItems"), wizard + ".vsz");
+			if (!File.Exists(vsz))
+				vsz = Path.Combine(Path.Combine(templates, "Add-in Express Items"), wizard + ".vsz");
+			return this.RunWizard(vsz, new object[] {
+				"{0F90E1D1-4999-11D1-B6D1-00A0C90F2744}", project.Name, project.ProjectItems, project.Folder + Path.DirectorySeparatorChar, itemName, this.InstallDir, false});
+		}
+
+		/// <summary>
+		/// Creates the wizard that the .vsz names by its ProgId (the class and code base its CLSID
+		/// key holds) and runs it with the .vsz's parameters.
+		/// </summary>
+		private EnvDTE.wizardResult RunWizard(string vsz, object[] context)
+		{
+			if (!File.Exists(vsz))
+				throw new FileNotFoundException("There is no wizard " + vsz + ".");
+			string progId = null;
+			List<object> parameters = new List<object>();
+			foreach (string line in File.ReadAllLines(vsz))
+			{
+				if (line.StartsWith("Wizard=", StringComparison.OrdinalIgnoreCase))
+					progId = line.Substring(7).Trim();
+				else if (line.StartsWith("Param=", StringComparison.OrdinalIgnoreCase))
+					parameters.Add(line.Substring(6).Trim().Trim('"'));
+			}
+			string clsid;
+			using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(progId + @"\CLSID"))
+			{
+				if (key == null)
+					throw new InvalidOperationException("The wizard " + progId + " is not registered.");
+				clsid = (string)key.GetValue(string.Empty);
+			}
+			EnvDTE.IDTWizard wizard;
+			using (RegistryKey server = Registry.ClassesRoot.OpenSubKey(@"CLSID\" + clsid + @"\InprocServer32"))
+				wizard = (EnvDTE.IDTWizard)this.LoadFrom((string)server.GetValue("CodeBase")).CreateInstance((string)server.GetValue("Class"));
+			object[] custom = parameters.ToArray();
+			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
+			wizard.Execute(this.dte, this.mainForm.Handle, ref context, ref custom, ref result);
+			return result;
 		}
 
 		int IOleServiceProvider.QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)

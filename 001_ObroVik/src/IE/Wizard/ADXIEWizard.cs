@@ -38,7 +38,7 @@ namespace ObroVik.IE.Wizard
 		{
 			get
 			{
-				return new IntPtr(((EnvDTE._DTE)application).MainWindow.HWnd);
+				return new IntPtr((int)((EnvDTE._DTE)application).MainWindow.HWnd);
 			}
 		}
 
@@ -48,14 +48,14 @@ namespace ObroVik.IE.Wizard
 		/// </summary>
 		public void Execute(
 			Object Application,
-			int hwndOwner,
+			IntPtr hwndOwner,
 			ref Object[] contextParams,
 			ref Object[] customParams,
 			ref EnvDTE.wizardResult retval)
 		{
 			application = (EnvDTE.DTE) Application;
 			activeContext = contextParams;
-			owner = hwndOwner;
+			owner = hwndOwner.ToInt32();
 
 			string wizTypeGUID = (string)contextParams[0];
 			string obdelixRootPath = "";
@@ -243,7 +243,7 @@ namespace ObroVik.IE.Wizard
 						"Add-in Express .NET",
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Error);
-					retval = EnvDTE.wizardResult.wizardResultBackout;
+					retval = EnvDTE.wizardResult.wizardResultBackOut;
 				}
 			}
 			else
@@ -1654,7 +1654,7 @@ namespace ObroVik.IE.Wizard
 					if (_diagRslt == DialogResult.Cancel)
 						return EnvDTE.wizardResult.wizardResultCancel;
 					else if (_diagRslt == DialogResult.Retry)
-						return EnvDTE.wizardResult.wizardResultBackout;
+						return EnvDTE.wizardResult.wizardResultBackOut;
 				}
 				finally 
 				{
@@ -2278,7 +2278,7 @@ namespace ObroVik.IE.Wizard
 					return EnvDTE.wizardResult.wizardResultSuccess;
 				case DialogResult.Retry:
 					wizUI.Dispose();
-					return EnvDTE.wizardResult.wizardResultBackout;
+					return EnvDTE.wizardResult.wizardResultBackOut;
 				case DialogResult.Cancel:
 					wizUI.Dispose();
 					return EnvDTE.wizardResult.wizardResultCancel;

@@ -1,0 +1,9 @@
+#include "StdAfx.h"
+#include "$ClassName$.h"
+
+namespace $RootNamespace$ {
+
+	$ClassName$::$ClassName$()
+	{
+	}
+}

@@ -1,0 +1,14 @@
+namespace $RootNamespace$;
+
+uses
+  System.Reflection,
+  System.Runtime.InteropServices;
+
+[assembly: AssemblyTitle('$AssemblyName$')]
+[assembly: AssemblyDescription('')]
+[assembly: AssemblyCompany('')]
+[assembly: AssemblyProduct('$AssemblyName$')]
+[assembly: AssemblyVersion('1.0.0.0')]
+[assembly: ComVisible(false)]
+
+end.

@@ -1,0 +1,9 @@
+#include "StdAfx.h"
+#include "IEBarModule.h"
+
+namespace $RootNamespace$ {
+
+	IEBarModule::IEBarModule()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+#include "StdAfx.h"
+#include "IEModule.h"
+
+namespace $RootNamespace$ {
+
+	IEModule::IEModule()
+	{
+	}
+}

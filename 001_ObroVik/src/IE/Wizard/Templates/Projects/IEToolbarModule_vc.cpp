@@ -1,0 +1,9 @@
+#include "StdAfx.h"
+#include "IEToolbarModule.h"
+
+namespace $RootNamespace$ {
+
+	IEToolbarModule::IEToolbarModule()
+	{
+	}
+}

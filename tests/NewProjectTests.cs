@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using ObroVik.IE.Wizard;
+using Xunit;
+
+namespace Security.Tests
+{
+	/// <summary>
+	/// A language as the new-project dialog offers it, and the files its project holds.
+	/// </summary>
+	public class Language
+	{
+		public readonly string Choice, Version, ProjectFile, ModuleFile, AssemblyInfo;
+
+		public Language(string choice, string version, string projectFile, string moduleFile, string assemblyInfo)
+		{
+			Choice = choice;
+			Version = version;
+			ProjectFile = projectFile;
+			ModuleFile = moduleFile;
+			AssemblyInfo = assemblyInfo;
+		}
+
+		public static readonly Language[] All = {
+			new Language("CSharp", "9.0", ".csproj", ".cs", "Properties/AssemblyInfo.cs"),
+			new Language("VB", "9.0", ".vbproj", ".vb", "My Project/AssemblyInfo.vb"),
+			new Language("CPP", "9.0", ".vcproj", ".h", "AssemblyInfo.cpp"),
+			new Language("CPP", "10.0", ".vcxproj", ".h", "AssemblyInfo.cpp"),
+			new Language("JSharp", "9.0", ".vjsproj", ".jsl", "Properties/AssemblyInfo.jsl"),
+			new Language("Chrome", "9.0", ".oxygene", ".pas", "Properties/AssemblyInfo.pas")};
+	}
+
+	public class NewProjectTests : Sandbox
+	{
+		internal static readonly Regex placeholder = new Regex(@"\$[A-Za-z_]+\$");
+
+		public NewProjectTests()
+		{
+			InstallFor("9.0", "10.0");
+		}
+
+		void MakesEachLanguagesProject(string wizard, string module, string privileges)
+		{
+			foreach (Language language in Language.All)
+			{
+				string name = "My" + language.Choice + language.Version.Replace(".", "");
+				using (VisualStudio.Shell shell = new VisualStudio.Shell(language.Version))
+				{
+					Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, wizard, name, language.Choice, "Finish"));
+
+					string folder = Path.Combine(Root, name);
+					foreach (string file in new[] {name + language.ProjectFile, module + language.ModuleFile, language.AssemblyInfo, "Icons.resx",
+						"Resources/SampleIcon1.ico", "Interops/Interop.SHDocVw.dll", "Interops/Microsoft.mshtml.dll",
+						"Loader/adxloader.dll", "Loader/adxloader64.dll", "Loader/adxloader.dll.manifest"})
+						Assert.True(File.Exists(Path.Combine(folder, file)), name + ": " + file);
+					foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+						if (!file.EndsWith(".dll") && !file.EndsWith(".ico"))
+							Assert.False(placeholder.IsMatch(File.ReadAllText(file)), file + " keeps a placeholder");
+					Assert.Contains("privileges=\"" + privileges + "\"", File.ReadAllText(Path.Combine(folder, "Loader/adxloader.dll.manifest")));
+					Assert.Contains(name + "\\" + name + language.ProjectFile, File.ReadAllText(Path.Combine(Root, name + ".sln")));
+					Assert.Equal(Path.Combine(folder, module + language.ModuleFile), Assert.Single(shell.Dte.OpenedDocuments));
+				}
+			}
+		}
+
+		[Fact]
+		public void TheBarWizardMakesEachLanguagesProject()
+		{
+			MakesEachLanguagesProject("ADXIEBar", "IEBarModule", "user");
+		}
+
+		[Fact]
+		public void TheToolbarWizardMakesEachLanguagesProject()
+		{
+			MakesEachLanguagesProject("ADXIEToolbar", "IEToolbarModule", "administrator");
+		}
+
+		[Fact]
+		public void TheModuleWizardMakesEachLanguagesProject()
+		{
+			MakesEachLanguagesProject("ADXIEModule", "IEModule", "administrator");
+		}
+
+		[Fact]
+		public void CancelLeavesNothingAndBackBacksOut()
+		{
+			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
+			{
+				Assert.Equal(EnvDTE.wizardResult.wizardResultCancel, Wizards.NewProject(shell, Root, "ADXIEBar", "Cancelled", "CSharp", "Cancel"));
+				Assert.False(Directory.Exists(Path.Combine(Root, "Cancelled")));
+				Assert.Equal(EnvDTE.wizardResult.wizardResultBackOut, Wizards.NewProject(shell, Root, "ADXIEBar", "Back", "VB", "< Back"));
+				Assert.False(Directory.Exists(Path.Combine(Root, "Back")));
+			}
+		}
+
+		[Fact]
+		public void TheProjectFilesFitTheVisualStudioVersion()
+		{
+			VisualStudio.Machine.Setup("8.0", Path.Combine(Root, "VS8.0"));
+			Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Add-in Express\InstalledProducts\Add-in Express 2010 for Internet Explorer").SetValue("VS2005", 1);
+			ADXIEPackage.PackageRegister(typeof(ADXIEPackage));
+			string[,] expected = {
+				{"8.0", "CSharp", "CS8.csproj", "<Project DefaultTargets=\"Build\"  xmlns"},
+				{"10.0", "CSharp", "CS10.csproj", "ToolsVersion=\"4.0\""},
+				{"10.0", "CSharp", "CS10.csproj", "<TargetFrameworkVersion>v4.0</TargetFrameworkVersion>"},
+				{"8.0", "CPP", "CPP8.vcproj", "Version=\"8.00\""},
+				{"9.0", "CPP", "CPP9.vcproj", "TargetFrameworkVersion=\"196613\""},
+				{"9.0", "CPP", "CPP9.vcproj", "<AssemblyReference\r\n\t\t\tRelativePath=\".\\Interops\\Microsoft.mshtml.dll\""}};
+			for (int i = 0; i < expected.GetLength(0); i++)
+			{
+				string name = Path.GetFileNameWithoutExtension(expected[i, 2]);
+				if (!Directory.Exists(Path.Combine(Root, name)))
+					using (VisualStudio.Shell shell = new VisualStudio.Shell(expected[i, 0]))
+						Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, "ADXIEModule", name, expected[i, 1], "Finish"));
+				Assert.Contains(expected[i, 3], File.ReadAllText(Path.Combine(Path.Combine(Root, name), expected[i, 2])));
+			}
+		}
+	}
+}
+
+namespace Security.Tests
+{
+	/// <summary>
+	/// The user in Visual Studio's wizards.
+	/// </summary>
+	static class Wizards
+	{
+		/// <summary>
+		/// File, New Project with the wizard; the user picks the language and presses the button.
+		/// Message boxes fail the run.
+		/// </summary>
+		internal static EnvDTE.wizardResult NewProject(VisualStudio.Shell shell, string root, string wizard, string name, string language, string button)
+		{
+			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
+			List<string> messages = new List<string>();
+			User.Answering(() => result = shell.NewProject(wizard, name, root), form =>
+			{
+				OBDELIXWizUI dialog = form as OBDELIXWizUI;
+				if (dialog != null)
+				{
+					((RadioButton)typeof(OBDELIXWizUI).GetField(language).GetValue(dialog)).PerformClick();
+					User.Click(dialog, button);
+				}
+				else if (form.Modal)
+				{
+					messages.Add(User.MessageOf(form));
+					User.Click(form, "OK");
+				}
+			});
+			Assert.Empty(messages);
+			return result;
+		}
+
+		/// <summary>
+		/// Project, Add New Item; the messages the wizard shows are answered OK and returned.
+		/// </summary>
+		internal static EnvDTE.wizardResult AddItem(VisualStudio.Shell shell, string project, string wizard, string item, List<string> messages)
+		{
+			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
+			User.Answering(() => result = shell.AddItem(project, wizard, item), form =>
+			{
+				if (form.Modal)
+				{
+					messages.Add(User.MessageOf(form));
+					User.Click(form, "OK");
+				}
+			});
+			return result;
+		}
+	}
+}
