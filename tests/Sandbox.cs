@@ -64,9 +64,10 @@ namespace Security.Tests
 			string product = Path.Combine(Root, "Product");
 			string bin = Path.Combine(product, "Bin");
 			Directory.CreateDirectory(bin);
-			foreach (string dll in Directory.GetFiles(TestBin, "*.dll"))
-				if (!Path.GetFileName(dll).StartsWith("xunit") && !Path.GetFileName(dll).StartsWith("Security.Tests"))
-					File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
+			foreach (string file in Directory.GetFiles(TestBin))
+				if (!Path.GetFileName(file).StartsWith("xunit") && !Path.GetFileName(file).StartsWith("Security.Tests")
+					&& (file.EndsWith(".dll") || file.EndsWith(".so") || file.EndsWith(".dll.config")))
+					File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
 			CopyFolder(Path.Combine(TestBin, "Product"), product);
 			foreach (string source in sources)
 			{

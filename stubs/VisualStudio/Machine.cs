@@ -14,6 +14,7 @@ namespace VisualStudio
 		public const string JSharp = "{E6FDF86B-F3D1-11D4-8576-0002A516ECE8}";
 		public const string Oxygene = "{656346D9-4656-40DA-A068-22D5425D4639}";
 		public const string Deployment = "{54435603-DBB4-11D2-8724-00A0C9A8B90C}";
+		public const string FSharp = "{F2A71F9B-5D33-465A-A702-920D77279786}";
 
 		private static readonly string[,] languages = {
 			{CSharp, "CSharp"}, {VB, "VisualBasic"}, {VC, "VC"}, {JSharp, "JSharp"}, {Oxygene, "Oxygene"}};
@@ -74,6 +75,7 @@ namespace VisualStudio
 				case ".vcxproj": return VC;
 				case ".vjsproj": return JSharp;
 				case ".oxygene": return Oxygene;
+				case ".fsproj": return FSharp;
 				case ".vdproj": return Deployment;
 			}
 			throw new NotSupportedException("Visual Studio cannot open the project " + projectFile + ".");
