@@ -26,7 +26,9 @@ namespace Security.Tests
 					File.WriteAllBytes(key, rsa.ExportCspBlob(true));
 				options.CompilerOptions = "/keyfile:\"" + key + "\"";
 			}
-			string uses = references.Length > 0 ? "public Helper Helper;" : string.Empty;
+			string uses = string.Empty;
+			for (int i = 0; i < references.Length; i++)
+				uses += "public " + Path.GetFileNameWithoutExtension(references[i]).Replace(".", "") + " Field" + i + "; ";
 			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options,
 				"using System.Reflection;\n[assembly: AssemblyVersion(\"1.2.3.4\")]\n[assembly: AssemblyTitle(\"Title of " + Path.GetFileNameWithoutExtension(path) + "\")]\n"
 				+ "[assembly: AssemblyDescription(\"What it does\")]\n[assembly: AssemblyProduct(\"The Product\")]\n[assembly: AssemblyCompany(\"The Company\")]\n"

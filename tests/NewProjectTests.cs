@@ -155,19 +155,43 @@ namespace Security.Tests
 		}
 
 		/// <summary>
-		/// Project, Add New Item; the messages the wizard shows are answered OK and returned.
+		/// Message boxes are answered OK and their texts kept.
 		/// </summary>
-		internal static EnvDTE.wizardResult AddItem(VisualStudio.Shell shell, string project, string wizard, string item, List<string> messages)
+		internal static Action<Form> AnswerOK(List<string> messages)
 		{
-			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
-			User.Answering(() => result = shell.AddItem(project, wizard, item), form =>
+			return form =>
 			{
 				if (form.Modal)
 				{
 					messages.Add(User.MessageOf(form));
 					User.Click(form, "OK");
 				}
-			});
+			};
+		}
+
+		/// <summary>
+		/// The user opens the solution, selects the project and picks the package's command;
+		/// the dialogs that open are answered.
+		/// </summary>
+		internal static void Pick(string solution, string project, uint command, Action<VisualStudio.Shell> prepare, Action<Form> answer)
+		{
+			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
+			{
+				shell.OpenSolution(solution);
+				shell.Select(project);
+				Microsoft.VisualStudio.Shell.Interop.IVsPackage package = shell.MenuPackages()[0];
+				prepare(shell);
+				User.Answering(() => Assert.True(shell.Pick(package, command)), answer);
+			}
+		}
+
+		/// <summary>
+		/// Project, Add New Item; the messages the wizard shows are answered OK and returned.
+		/// </summary>
+		internal static EnvDTE.wizardResult AddItem(VisualStudio.Shell shell, string project, string wizard, string item, List<string> messages)
+		{
+			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
+			User.Answering(() => result = shell.AddItem(project, wizard, item), AnswerOK(messages));
 			return result;
 		}
 	}

@@ -29,26 +29,12 @@ namespace Security.Tests
 		string Pick(uint command, List<string> messages)
 		{
 			string progress = null;
-			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
-			{
-				shell.OpenSolution(solution);
-				shell.Select("MyBar");
-				IVsPackage package = shell.MenuPackages()[0];
-				shell.Dte.Events.BuildEvents.OnBuildDone += delegate
+			Wizards.Pick(solution, "MyBar", command, shell => shell.Dte.Events.BuildEvents.OnBuildDone += delegate
 				{
 					foreach (Form form in Application.OpenForms)
 						if (form is ProgressForm && form.Visible)
 							progress = ((ProgressForm)form).ProgressLabel.Text;
-				};
-				User.Answering(() => Assert.True(shell.Pick(package, command)), form =>
-				{
-					if (form.Modal)
-					{
-						messages.Add(User.MessageOf(form));
-						User.Click(form, "OK");
-					}
-				});
-			}
+				}, Wizards.AnswerOK(messages));
 			return progress;
 		}
 

@@ -100,7 +100,7 @@ namespace DeployPluginsLib80
 
 	public enum vsdRegisterFile
 	{
-		vsdrfDoNotRegister = 0
+		vsdrfDoNotRegister = 1
 	}
 
 	public enum vsdCustomActionInstallActions

@@ -67,6 +67,9 @@ namespace VisualStudio
 								if (!shell.Pick(package, command))
 									Console.WriteLine("The command " + args[4] + " is disabled.");
 							shell.Dte.ExecuteCommand("File.SaveAll", string.Empty);
+							foreach (EnvDTE.Project project in shell.Dte.Solution.Projects)
+								if (project.Object is Deployable)
+									Console.Write(((Deployable)project.Object).Report());
 							return 0;
 						case "new":
 							return Finish(shell, shell.NewProject(args[2], args[3], args[4]));

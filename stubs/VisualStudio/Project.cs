@@ -27,7 +27,9 @@ namespace VisualStudio
 			this.fileName = Path.GetFullPath(fileName);
 			this.kind = Machine.KindOf(fileName);
 			this.items = new ProjectItems(this, this);
-			if (this.kind != Machine.Deployment)
+			if (this.kind == Machine.Deployment)
+				this.automation = new Deployable(this, (List<Project>)dte.OpenSolution.All);
+			else
 			{
 				this.Document = new XmlDocument();
 				this.Document.PreserveWhitespace = true;
@@ -78,21 +80,44 @@ namespace VisualStudio
 		/// </summary>
 		internal bool Built
 		{
+			get { return this.kind == Machine.Deployment || File.Exists(this.PrimaryOutput); }
+		}
+
+		internal string PrimaryOutput
+		{
 			get
 			{
-				if (this.kind == Machine.Deployment)
-					return true;
 				if (this.kind == Machine.VC)
-					return File.Exists(((VCProject)this.automation).Configurations.Active.PrimaryOutput);
+					return ((VCProject)this.automation).Configurations.Active.PrimaryOutput;
 				string output = Path.Combine(this.Folder, this.configurations.Active.Value("OutputPath").Replace('\\', Path.DirectorySeparatorChar));
-				return File.Exists(Path.Combine(output, this.Text("AssemblyName") + this.Extension));
+				return Path.Combine(output, this.Text("AssemblyName") + this.Extension);
 			}
+		}
+
+		/// <summary>
+		/// Where a build finds a referenced file: beside the primary output, or at a reference's
+		/// hint path.
+		/// </summary>
+		internal string FindReference(string fileName)
+		{
+			string beside = Path.Combine(Path.GetDirectoryName(this.PrimaryOutput), fileName);
+			if (File.Exists(beside))
+				return beside;
+			foreach (XmlElement hint in this.Document.GetElementsByTagName("HintPath"))
+			{
+				string path = this.Resolve(hint.InnerText.Trim());
+				if (string.Equals(Path.GetFileName(path), fileName, StringComparison.OrdinalIgnoreCase) && File.Exists(path))
+					return path;
+			}
+			return null;
 		}
 
 		public void Save(string FileName)
 		{
 			if (this.Document != null)
 				this.Document.Save(string.IsNullOrEmpty(FileName) ? this.fileName : FileName);
+			else
+				((Deployable)this.automation).Save(string.IsNullOrEmpty(FileName) ? this.fileName : FileName);
 			this.changed = false;
 		}
 

@@ -79,8 +79,12 @@ namespace VisualStudio
 			return project;
 		}
 
+		/// <summary>
+		/// Visual Studio saves a changed project before it unloads it.
+		/// </summary>
 		public void Remove(EnvDTE.Project proj)
 		{
+			((Project)proj).SaveIfChanged();
 			this.projects.Remove((Project)proj);
 			this.dte.Selection.Remove((Project)proj);
 		}
