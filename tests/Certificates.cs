@@ -19,15 +19,16 @@ namespace Security.Tests
 			string pfx = Path.Combine(folder, name + ".pfx");
 			OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=" + name + " -keyout \"" + key + "\" -out \"" + cer + "\""
 				+ " -addext keyUsage=digitalSignature -addext extendedKeyUsage=" + extendedKeyUsage);
-			OpenSsl("pkcs12 -export -inkey \"" + key + "\" -in \"" + cer + "\" -out \"" + pfx + "\" -passout pass:" + password
-				+ " -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+			OpenSsl("pkcs12 -export -inkey \"" + key + "\" -in \"" + cer + "\" -out \"" + pfx + "\" -passout env:PFX_PASSWORD"
+				+ " -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1", password);
 			return pfx;
 		}
 
-		static void OpenSsl(string arguments)
+		static void OpenSsl(string arguments, string password = null)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("openssl", arguments);
 			info.UseShellExecute = false;
+			info.EnvironmentVariables["PFX_PASSWORD"] = password;
 			info.RedirectStandardError = true;
 			using (Process process = Process.Start(info))
 			{

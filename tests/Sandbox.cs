@@ -123,10 +123,12 @@ namespace Security.Tests
 	public static class User
 	{
 		/// <summary>
-		/// Runs action; each form that shows meanwhile goes to answer, once. Returns the forms seen.
+		/// Runs action; each form that shows meanwhile goes to answer, once each time it shows.
+		/// Returns the forms shown.
 		/// </summary>
 		public static List<Form> Answering(Action action, Action<Form> answer)
 		{
+			List<Form> shown = new List<Form>();
 			List<Form> seen = new List<Form>();
 			Timer timer = new Timer();
 			timer.Interval = 100;
@@ -136,13 +138,27 @@ namespace Security.Tests
 					if (form.Visible && !seen.Contains(form))
 					{
 						seen.Add(form);
-						answer(form);
+						shown.Add(form);
+						Form current = form;
+						EventHandler hidden = null;
+						hidden = delegate
+						{
+							if (!current.Visible)
+							{
+								seen.Remove(current);
+								current.VisibleChanged -= hidden;
+							}
+						};
+						form.VisibleChanged += hidden;
+						// Posted, not run in the tick: Mono's timer does not tick again while its
+						// handler runs, and an answer may open a further dialog.
+						form.BeginInvoke((MethodInvoker)delegate { answer(current); });
 					}
 			};
 			timer.Start();
 			try { action(); }
 			finally { timer.Dispose(); }
-			return seen;
+			return shown;
 		}
 
 		static IEnumerable<Form> Cast(this FormCollection forms)
@@ -159,6 +175,38 @@ namespace Security.Tests
 			Button button = Find<Button>(parent, text);
 			Assert.True(button != null, "no button '" + text + "' on " + parent.Text);
 			button.PerformClick();
+		}
+
+		/// <summary>
+		/// The control of that name on the form, as the form's designer named it.
+		/// </summary>
+		public static Control Named(Control parent, string name)
+		{
+			Control[] found = parent.Controls.Find(name, true);
+			Assert.True(found.Length == 1, "no control " + name + " on " + parent.Text);
+			return found[0];
+		}
+
+		/// <summary>
+		/// In a file dialog: types the path as the file name and presses its button.
+		/// </summary>
+		public static void ChooseFile(Form dialog, string path, string button)
+		{
+			foreach (ComboBox box in All<ComboBox>(dialog))
+				if (box.DropDownStyle == ComboBoxStyle.DropDown)
+					box.Text = path;
+			Click(dialog, button);
+		}
+
+		static IEnumerable<T> All<T>(Control parent) where T : Control
+		{
+			foreach (Control control in parent.Controls)
+			{
+				if (control is T)
+					yield return (T)control;
+				foreach (T inner in All<T>(control))
+					yield return inner;
+			}
 		}
 
 		public static T Find<T>(Control parent, string text) where T : Control

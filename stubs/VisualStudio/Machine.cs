@@ -27,7 +27,8 @@ namespace VisualStudio
 		/// <summary>
 		/// Installs Visual Studio <paramref name="version"/> into folder: its InstallDir with the
 		/// Extensibility Projects folder, each language's project and item template folders, the
-		/// public assemblies folder, and the .NET Framework and Windows SDK keys beside it.
+		/// public assemblies folder, and the .NET Framework and Windows SDK keys beside it, the SDK
+		/// with its bootstrapper packages (but no Windows tools such as sn.exe).
 		/// </summary>
 		public static void Setup(string version, string folder)
 		{
@@ -53,6 +54,26 @@ namespace VisualStudio
 					publicAssemblies.SetValue(string.Empty, MakeFolder(installDir, "PublicAssemblies", string.Empty));
 			}
 			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\.NETFramework\v2.0.50727\AssemblyFoldersEx").Close();
+			string sdk = MakeFolder(folder, "SDK", string.Empty);
+			using (RegistryKey windowsSdk = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Microsoft SDKs\Windows"))
+				windowsSdk.SetValue("CurrentInstallFolder", sdk);
+			using (RegistryKey framework = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\.NETFramework"))
+				framework.SetValue("sdkInstallRootv2.0", sdk);
+			Package(sdk, "DotNetFX35", "Microsoft.Net.Framework.3.5", ".NET Framework 3.5");
+			Package(sdk, "WindowsInstaller3_1", "Microsoft.Windows.Installer.3.1", "Windows Installer 3.1");
+		}
+
+		/// <summary>
+		/// A bootstrapper package of the SDK: its product.xml and English package.xml.
+		/// </summary>
+		private static void Package(string sdk, string folder, string productCode, string displayName)
+		{
+			string package = MakeFolder(Path.Combine(sdk, "BootStrapper"), "Packages", folder);
+			File.WriteAllText(Path.Combine(package, "product.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n"
+				+ "<Product xmlns=\"http://schemas.microsoft.com/developer/2004/01/bootstrapper\" ProductCode=\"" + productCode + "\" />\n");
+			File.WriteAllText(Path.Combine(MakeFolder(package, "en", string.Empty), "package.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n"
+				+ "<Package xmlns=\"http://schemas.microsoft.com/developer/2004/01/bootstrapper\" Name=\"DisplayName\" Culture=\"Culture\">\n"
+				+ "  <Strings>\n    <String Name=\"DisplayName\">" + displayName + "</String>\n    <String Name=\"Culture\">en</String>\n  </Strings>\n</Package>\n");
 		}
 
 		private static string MakeFolder(string root, string part1, string part2)

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Microsoft.Build.Tasks.Deployment.Bootstrapper;
+using System.Xml;
 using ObroVik.Projects.Common;
 
 namespace ObroVik.IE.Wizard
@@ -11,7 +11,8 @@ namespace ObroVik.IE.Wizard
 	/// <summary>
 	/// The bootstrapper packages that a setup program installs before the product. The packages
 	/// offered are those of the bootstrapper folder that the Visual Studio version (DTEVersion)
-	/// builds with; chosen packages are kept as product code and display name.
+	/// builds with, each a folder holding product.xml and package.xml; chosen packages are kept as
+	/// product code and display name.
 	/// </summary>
 	internal class PrerequisitesForm : Form
 	{
@@ -86,17 +87,14 @@ namespace ObroVik.IE.Wizard
 		private void PrerequisitesForm_Load(object sender, EventArgs e)
 		{
 			ArrayList packages = new ArrayList();
-			string path = GetBootstrapperPath();
+			string path = Path.Combine(GetBootstrapperPath(), "Packages");
 			if (Directory.Exists(path))
 			{
-				BootstrapperBuilder builder = new BootstrapperBuilder();
-				builder.Path = path;
-				for (int i = 0; i < builder.Products.Count; i++)
+				foreach (string folder in Directory.GetDirectories(path))
 				{
-					Package package = new Package();
-					package.Code = builder.Products.Item(i).ProductCode;
-					package.Name = builder.Products.Item(i).Name;
-					packages.Add(package);
+					Package package = ReadPackage(folder);
+					if (package != null)
+						packages.Add(package);
 				}
 			}
 			for (int i = 0; i < this.chosen.Count; i++)
@@ -113,6 +111,32 @@ namespace ObroVik.IE.Wizard
 			foreach (Package package in packages)
 				this.packagesList.Items.Add(package, this.chosen.ContainsKey(package.Code));
 			CheckState();
+		}
+
+		/// <summary>
+		/// A bootstrapper package: the product code of its product.xml, and the display name of
+		/// its package.xml (English, else the first culture's).
+		/// </summary>
+		private static Package ReadPackage(string folder)
+		{
+			string product = Path.Combine(folder, "product.xml");
+			if (!File.Exists(product))
+				return null;
+			XmlDocument document = new XmlDocument();
+			document.Load(product);
+			Package package = new Package();
+			package.Code = document.DocumentElement.GetAttribute("ProductCode");
+			package.Name = package.Code;
+			string[] cultures = Directory.GetFiles(folder, "package.xml", SearchOption.AllDirectories);
+			string english = Path.Combine(Path.Combine(folder, "en"), "package.xml");
+			if (cultures.Length > 0)
+			{
+				document.Load(File.Exists(english) ? english : cultures[0]);
+				foreach (XmlElement text in document.GetElementsByTagName("String"))
+					if (text.GetAttribute("Name") == "DisplayName")
+						package.Name = text.InnerText;
+			}
+			return package;
 		}
 
 		/// <summary>
