@@ -17,10 +17,7 @@ namespace Security.Tests
 
 		public PublishTests()
 		{
-			InstallFor("9.0");
-			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
-				Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, "ADXIEBar", "MyBar", "CSharp", "Finish"));
-			folder = Path.Combine(Root, "MyBar");
+			folder = NewBarProject();
 			solution = Path.Combine(Root, "MyBar.sln");
 			Assemblies.Build(Path.Combine(folder, "bin/Debug/MyBar.dll"), false);
 			installer = Installers.Build(Path.Combine(Root, "setup"), "MyBarSetup", "1.2.3", "1033");

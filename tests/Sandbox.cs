@@ -96,6 +96,18 @@ namespace Security.Tests
 			return Array.IndexOf(versions, version) >= 0 ? "1" : "0";
 		}
 
+		/// <summary>
+		/// The product installed for Visual Studio 2008, and a C# bar project "MyBar" that its
+		/// wizard made in Root (with MyBar.sln beside it); returns the project's folder.
+		/// </summary>
+		protected string NewBarProject()
+		{
+			InstallFor("9.0");
+			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
+				Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, "ADXIEBar", "MyBar", "CSharp", "Finish"));
+			return Path.Combine(Root, "MyBar");
+		}
+
 		protected static string[] ProductSources
 		{
 			get { return (string[])typeof(PelteLorExe::PelteLor.MainClass).Assembly.GetType("PelteLor.InstallWorkflow").GetField("obdelixSourceFiles").GetValue(null); }

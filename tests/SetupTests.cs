@@ -12,10 +12,7 @@ namespace Security.Tests
 
 		public SetupTests()
 		{
-			InstallFor("9.0");
-			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
-				Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, "ADXIEBar", "MyBar", "CSharp", "Finish"));
-			folder = Path.Combine(Root, "MyBar");
+			folder = NewBarProject();
 			output = Path.Combine(folder, "bin/Debug/MyBar.dll");
 			solution = Path.Combine(Root, "MyBar.sln");
 			setupFolder = Path.Combine(folder, "MyBarSetup/0");
