@@ -29,7 +29,7 @@ namespace VisualStudio
 		{
 			this.version = version;
 			this.mainForm = mainForm;
-			this.mainWindow = new Window(this, "Microsoft Visual Studio", mainForm.Handle);
+			this.mainWindow = new Window(this, mainForm.Handle);
 			this.solution = new Solution(this);
 			this.windows = new Windows(this);
 			this.commands = new Commands(this);
@@ -37,15 +37,12 @@ namespace VisualStudio
 
 		public string Version { get { return this.version; } }
 		public string RegistryRoot { get { return Machine.RegistryRoot(this.version); } }
-		public string Name { get { return "Microsoft Visual Studio"; } }
 		public EnvDTE.Window MainWindow { get { return this.mainWindow; } }
 		public EnvDTE.Solution Solution { get { return this.solution; } }
 		public Solution OpenSolution { get { return this.solution; } }
 		public EnvDTE.Events Events { get { return this.events; } }
 		public EnvDTE.Windows Windows { get { return this.windows; } }
 		public EnvDTE.Commands Commands { get { return this.commands; } }
-		public EnvDTE.DTE DTE { get { return this; } }
-		public EnvDTE.DTE Application { get { return this; } }
 		public bool SuppressUI { get { return this.suppressUI; } set { this.suppressUI = value; } }
 		public object ActiveSolutionProjects { get { return this.Selection.ToArray(); } }
 
@@ -83,27 +80,26 @@ namespace VisualStudio
 	public partial class Window : EnvDTE.Window
 	{
 		private readonly Dte dte;
-		private readonly string caption;
 		private readonly IntPtr handle;
 		private readonly string document;
 		private bool visible;
 
-		internal Window(Dte dte, string caption, IntPtr handle)
+		internal Window(Dte dte, IntPtr handle)
 		{
 			this.dte = dte;
-			this.caption = caption;
 			this.handle = handle;
 		}
 
-		internal Window(Dte dte, string caption, string document) : this(dte, caption, IntPtr.Zero)
+		/// <summary>
+		/// The editor window of a document.
+		/// </summary>
+		internal Window(Dte dte, string document) : this(dte, IntPtr.Zero)
 		{
 			this.document = document;
 		}
 
 		public IntPtr HWnd { get { return this.handle; } }
-		public string Caption { get { return this.caption; } set { } }
 		public bool Visible { get { return this.visible; } set { this.visible = value; } }
-		public EnvDTE.DTE DTE { get { return this.dte; } }
 
 		public void Activate()
 		{
@@ -130,7 +126,7 @@ namespace VisualStudio
 		{
 			string kind = (string)index;
 			if (!this.toolWindows.ContainsKey(kind))
-				this.toolWindows[kind] = new Window(this.dte, kind, IntPtr.Zero);
+				this.toolWindows[kind] = new Window(this.dte, IntPtr.Zero);
 			return this.toolWindows[kind];
 		}
 	}
@@ -148,25 +144,17 @@ namespace VisualStudio
 		{
 			string name = index as string;
 			if (name == "File.SaveAll" || name == "Build.RebuildSelection")
-				return new Command(this.dte, name);
+				return new Command();
 			throw new ArgumentException("There is no command " + index + ".");
 		}
 	}
 
+	/// <summary>
+	/// One of the two commands the stand-in has; both can always run.
+	/// </summary>
 	public partial class Command : EnvDTE.Command
 	{
-		private readonly Dte dte;
-		private readonly string name;
-
-		internal Command(Dte dte, string name)
-		{
-			this.dte = dte;
-			this.name = name;
-		}
-
-		public string Name { get { return this.name; } }
 		public bool IsAvailable { get { return true; } }
-		public EnvDTE.DTE DTE { get { return this.dte; } }
 	}
 
 	public partial class Events : EnvDTE.Events

@@ -105,13 +105,8 @@ namespace VisualStudio
 
 		private static uint Command(string pick)
 		{
-			int index = Array.IndexOf(ProductCommandNames(), pick);
+			int index = Array.IndexOf(Shell.ProductCommands, pick);
 			return index >= 0 ? Shell.FirstProductCommand + (uint)index : uint.Parse(pick);
-		}
-
-		private static string[] ProductCommandNames()
-		{
-			return Shell.ProductCommands;
 		}
 	}
 }

@@ -41,15 +41,14 @@ namespace VisualStudio
 					this.automation = new LanguageProject(this);
 			}
 			this.configurations = new ConfigurationManager(this);
-			this.properties = new Properties(this);
+			this.properties = new Properties();
 			this.properties.Add("FullPath", () => this.Folder + Path.DirectorySeparatorChar, null);
 			this.properties.Add("AssemblyName", () => this.Text("AssemblyName"), null);
 			this.properties.Add("OutputFileName", () => this.Text("AssemblyName") + this.Extension, null);
 			this.properties.Add("DefaultNamespace", () => this.IsMSBuild ? this.Text("RootNamespace") : this.Document.DocumentElement.GetAttribute("RootNamespace"), null);
-			this.properties.Add("PostBuildEvent", () => this.Text("PostBuildEvent"), value => this.SetText(this.Document.DocumentElement, "PostBuildEvent", (string)value));
 		}
 
-		public string Name { get { return Path.GetFileNameWithoutExtension(this.fileName); } set { } }
+		public string Name { get { return Path.GetFileNameWithoutExtension(this.fileName); } set { throw new NotImplementedException(); } }
 		public string FileName { get { return this.fileName; } }
 		public string FullName { get { return this.fileName; } }
 		public string UniqueName { get { return this.dte.OpenSolution.Relative(this.fileName); } }
@@ -59,7 +58,6 @@ namespace VisualStudio
 		public EnvDTE.ProjectItems ProjectItems { get { return this.items; } }
 		public EnvDTE.ConfigurationManager ConfigurationManager { get { return this.configurations; } }
 		public object Object { get { return this.automation; } }
-		public EnvDTE.Projects Collection { get { return (EnvDTE.Projects)this.dte.Solution.Projects; } }
 
 		internal string Folder { get { return Path.GetDirectoryName(this.fileName); } }
 		internal bool IsMSBuild { get { return this.Document != null && this.Document.DocumentElement.LocalName == "Project"; } }
@@ -157,9 +155,7 @@ namespace VisualStudio
 
 		internal void SetText(XmlElement parent, string name, string value)
 		{
-			XmlNodeList nodes = this.Document.GetElementsByTagName(name);
-			XmlElement element = nodes.Count > 0 && parent == this.Document.DocumentElement ? (XmlElement)nodes[0] : this.Child(parent, name, true);
-			element.InnerText = value;
+			this.Child(parent, name, true).InnerText = value;
 			this.Changed();
 		}
 
@@ -266,7 +262,6 @@ namespace VisualStudio
 		public int Count { get { return this.list.Count; } }
 		public object Parent { get { return this.parent; } }
 		public EnvDTE.Project ContainingProject { get { return this.project; } }
-		public EnvDTE.DTE DTE { get { return this.project.DTE; } }
 
 		public EnvDTE.ProjectItem Item(object index)
 		{
@@ -276,11 +271,6 @@ namespace VisualStudio
 				if (string.Equals(item.Name, (string)index, StringComparison.OrdinalIgnoreCase))
 					return item;
 			throw new ArgumentException("There is no item " + index + " in the project.");
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return this.list.GetEnumerator();
 		}
 
 		public EnvDTE.ProjectItem AddFromFile(string FileName)
@@ -310,7 +300,6 @@ namespace VisualStudio
 	public partial class ProjectItem : EnvDTE.ProjectItem
 	{
 		private readonly Project project;
-		private readonly ProjectItems collection;
 		private readonly string name;
 		internal readonly string Path;
 		private readonly ProjectItems children;
@@ -319,7 +308,6 @@ namespace VisualStudio
 		internal ProjectItem(Project project, ProjectItems collection, string name, string path)
 		{
 			this.project = project;
-			this.collection = collection;
 			this.name = name;
 			this.Path = path;
 			this.children = new ProjectItems(project, this);
@@ -327,25 +315,16 @@ namespace VisualStudio
 				this.automation = new VCFile();
 		}
 
-		public string Name { get { return this.name; } set { } }
+		public string Name { get { return this.name; } set { throw new NotImplementedException(); } }
 		public EnvDTE.ProjectItems ProjectItems { get { return this.children; } }
-		public EnvDTE.ProjectItems Collection { get { return this.collection; } }
-		public EnvDTE.Project ContainingProject { get { return this.project; } }
-		public EnvDTE.DTE DTE { get { return this.project.DTE; } }
 		public object Object { get { return this.automation; } }
-		public short FileCount { get { return (short)(this.Path == null ? 0 : 1); } }
-
-		public string get_FileNames(short index)
-		{
-			return this.Path;
-		}
 
 		/// <summary>
 		/// The editor window of the file.
 		/// </summary>
 		public EnvDTE.Window Open(string ViewKind)
 		{
-			return new Window((Dte)this.project.DTE, this.name, this.Path);
+			return new Window((Dte)this.project.DTE, this.Path);
 		}
 	}
 
@@ -361,21 +340,14 @@ namespace VisualStudio
 
 	public partial class Properties : EnvDTE.Properties
 	{
-		private readonly object parent;
 		private readonly List<Property> list = new List<Property>();
-
-		internal Properties(object parent)
-		{
-			this.parent = parent;
-		}
 
 		internal void Add(string name, Func<object> get, Action<object> set)
 		{
-			this.list.Add(new Property(this, name, get, set));
+			this.list.Add(new Property(name, get, set));
 		}
 
 		public int Count { get { return this.list.Count; } }
-		public object Parent { get { return this.parent; } }
 
 		/// <summary>
 		/// By position (from 1) or by name.
@@ -389,31 +361,22 @@ namespace VisualStudio
 					return property;
 			throw new ArgumentException("There is no property " + index + ".");
 		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return this.list.GetEnumerator();
-		}
 	}
 
 	public partial class Property : EnvDTE.Property
 	{
-		private readonly Properties collection;
 		private readonly string name;
 		private readonly Func<object> get;
 		private readonly Action<object> set;
 
-		internal Property(Properties collection, string name, Func<object> get, Action<object> set)
+		internal Property(string name, Func<object> get, Action<object> set)
 		{
-			this.collection = collection;
 			this.name = name;
 			this.get = get;
 			this.set = set;
 		}
 
 		public string Name { get { return this.name; } }
-		public EnvDTE.Properties Collection { get { return this.collection; } }
-		public EnvDTE.Properties Parent { get { return this.collection; } }
 
 		public object Value
 		{
@@ -441,8 +404,8 @@ namespace VisualStudio
 		{
 			this.project = project;
 			string platform = project.Kind == Machine.VC ? "Win32" : "Any CPU";
-			this.list.Add(new Configuration(project, this, "Debug", platform));
-			this.list.Add(new Configuration(project, this, "Release", platform));
+			this.list.Add(new Configuration(project, "Debug", platform));
+			this.list.Add(new Configuration(project, "Release", platform));
 		}
 
 		internal Configuration Active
@@ -451,8 +414,6 @@ namespace VisualStudio
 		}
 
 		public EnvDTE.Configuration ActiveConfiguration { get { return this.Active; } }
-		public int Count { get { return this.list.Count; } }
-		public object Parent { get { return this.project; } }
 
 		public EnvDTE.Configuration Item(object index, string Platform)
 		{
@@ -463,11 +424,6 @@ namespace VisualStudio
 					return configuration;
 			throw new ArgumentException("There is no configuration " + index + ".");
 		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return this.list.GetEnumerator();
-		}
 	}
 
 	/// <summary>
@@ -477,18 +433,16 @@ namespace VisualStudio
 	public partial class Configuration : EnvDTE.Configuration
 	{
 		private readonly Project project;
-		private readonly ConfigurationManager collection;
 		private readonly string name;
 		private readonly string platform;
 		private readonly Properties properties;
 
-		internal Configuration(Project project, ConfigurationManager collection, string name, string platform)
+		internal Configuration(Project project, string name, string platform)
 		{
 			this.project = project;
-			this.collection = collection;
 			this.name = name;
 			this.platform = platform;
-			this.properties = new Properties(this);
+			this.properties = new Properties();
 			this.properties.Add("OutputPath", () => this.Value("OutputPath"), value => this.SetValue("OutputPath", (string)value));
 			this.properties.Add("RegisterForComInterop", () => string.Equals(this.Value("RegisterForComInterop"), "true", StringComparison.OrdinalIgnoreCase),
 				value => this.SetValue("RegisterForComInterop", ((bool)value) ? "true" : "false"));
@@ -497,8 +451,6 @@ namespace VisualStudio
 		public string ConfigurationName { get { return this.name; } }
 		public string PlatformName { get { return this.platform; } }
 		public EnvDTE.Properties Properties { get { return this.project.IsMSBuild ? this.properties : null; } }
-		public EnvDTE.ConfigurationManager Collection { get { return this.collection; } }
-		public object Owner { get { return this.project; } }
 
 		private XmlElement Group(bool create)
 		{

@@ -19,7 +19,7 @@ namespace VisualStudio
 		internal Solution(Dte dte)
 		{
 			this.dte = dte;
-			this.collection = new Projects(dte, this.projects);
+			this.collection = new Projects(this.projects);
 			this.Build = new SolutionBuild(dte);
 		}
 
@@ -27,16 +27,7 @@ namespace VisualStudio
 		public string FullName { get { return this.fileName; } }
 		public string FileName { get { return this.fileName; } }
 		public EnvDTE.Projects Projects { get { return this.collection; } }
-		public int Count { get { return this.projects.Count; } }
 		public EnvDTE.SolutionBuild SolutionBuild { get { return this.Build; } }
-		public EnvDTE.DTE DTE { get { return this.dte; } }
-		public EnvDTE.DTE Parent { get { return this.dte; } }
-		public bool IsOpen { get { return true; } }
-
-		public EnvDTE.Project Item(object index)
-		{
-			return this.collection.Item(index);
-		}
 
 		public void Create(string Destination, string Name)
 		{
@@ -131,17 +122,14 @@ namespace VisualStudio
 
 	public partial class Projects : EnvDTE.Projects
 	{
-		private readonly Dte dte;
 		private readonly List<Project> projects;
 
-		internal Projects(Dte dte, List<Project> projects)
+		internal Projects(List<Project> projects)
 		{
-			this.dte = dte;
 			this.projects = projects;
 		}
 
 		public int Count { get { return this.projects.Count; } }
-		public EnvDTE.DTE DTE { get { return this.dte; } }
 
 		/// <summary>
 		/// By position (from 1) or by name.

@@ -6,6 +6,7 @@ namespace VisualStudio
 {
 	public partial class Dte : EnvDTE._DTE
 	{
+		public string Name { get { throw new NotImplementedException(); } }
 		public string FileName { get { throw new NotImplementedException(); } }
 		public object CommandBars { get { throw new NotImplementedException(); } }
 		public EnvDTE.AddIns AddIns { get { throw new NotImplementedException(); } }
@@ -15,6 +16,7 @@ namespace VisualStudio
 		public EnvDTE.SelectedItems SelectedItems { get { throw new NotImplementedException(); } }
 		public string CommandLineArguments { get { throw new NotImplementedException(); } }
 		public bool get_IsOpenFile(string ViewKind, string FileName) { throw new NotImplementedException(); }
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 		public int LocaleID { get { throw new NotImplementedException(); } }
 		public EnvDTE.WindowConfigurations WindowConfigurations { get { throw new NotImplementedException(); } }
 		public EnvDTE.Documents Documents { get { throw new NotImplementedException(); } }
@@ -30,6 +32,7 @@ namespace VisualStudio
 		public EnvDTE.UndoContext UndoContext { get { throw new NotImplementedException(); } }
 		public EnvDTE.Macros Macros { get { throw new NotImplementedException(); } }
 		public EnvDTE.DTE MacrosIDE { get { throw new NotImplementedException(); } }
+		public EnvDTE.DTE Application { get { throw new NotImplementedException(); } }
 		public EnvDTE.ContextAttributes ContextAttributes { get { throw new NotImplementedException(); } }
 		public EnvDTE.SourceControl SourceControl { get { throw new NotImplementedException(); } }
 		public EnvDTE.Debugger Debugger { get { throw new NotImplementedException(); } }
@@ -58,9 +61,11 @@ namespace VisualStudio
 		public object get_DocumentData(string bstrWhichData) { throw new NotImplementedException(); }
 		public EnvDTE.ProjectItem ProjectItem { get { throw new NotImplementedException(); } }
 		public EnvDTE.Project Project { get { throw new NotImplementedException(); } }
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 		public EnvDTE.Document Document { get { throw new NotImplementedException(); } }
 		public object Selection { get { throw new NotImplementedException(); } }
 		public bool Linkable { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+		public string Caption { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
 		public bool IsFloating { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
 		public bool AutoHides { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
 		public EnvDTE.ContextAttributes ContextAttributes { get { throw new NotImplementedException(); } }
@@ -99,7 +104,9 @@ namespace VisualStudio
 
 	public partial class Command : EnvDTE.Command
 	{
+		public string Name { get { throw new NotImplementedException(); } }
 		public EnvDTE.Commands Collection { get { throw new NotImplementedException(); } }
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 		public string Guid { get { throw new NotImplementedException(); } }
 		public int ID { get { throw new NotImplementedException(); } }
 		public object Bindings { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
@@ -160,6 +167,9 @@ namespace VisualStudio
 	public partial class Solution : EnvDTE.Solution
 	{
 		public System.Collections.IEnumerator GetEnumerator() { throw new NotImplementedException(); }
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
+		public EnvDTE.DTE Parent { get { throw new NotImplementedException(); } }
+		public int Count { get { throw new NotImplementedException(); } }
 		public EnvDTE.Properties Properties { get { throw new NotImplementedException(); } }
 		public bool IsDirty { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
 		public string get_TemplatePath(string ProjectType) { throw new NotImplementedException(); }
@@ -169,6 +179,8 @@ namespace VisualStudio
 		public object get_Extender(string ExtenderName) { throw new NotImplementedException(); }
 		public object ExtenderNames { get { throw new NotImplementedException(); } }
 		public string ExtenderCATID { get { throw new NotImplementedException(); } }
+		public bool IsOpen { get { throw new NotImplementedException(); } }
+		public EnvDTE.Project Item(object index) { throw new NotImplementedException(); }
 		public EnvDTE.Project AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive) { throw new NotImplementedException(); }
 		public EnvDTE.ProjectItem FindProjectItem(string FileName) { throw new NotImplementedException(); }
 		public string ProjectItemsTemplatePath(string ProjectKind) { throw new NotImplementedException(); }
@@ -177,6 +189,7 @@ namespace VisualStudio
 	public partial class Projects : EnvDTE.Projects
 	{
 		public EnvDTE.DTE Parent { get { throw new NotImplementedException(); } }
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 		public EnvDTE.Properties Properties { get { throw new NotImplementedException(); } }
 		public string Kind { get { throw new NotImplementedException(); } }
 	}
@@ -184,6 +197,7 @@ namespace VisualStudio
 	public partial class Project : EnvDTE.Project
 	{
 		public bool IsDirty { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+		public EnvDTE.Projects Collection { get { throw new NotImplementedException(); } }
 		public object get_Extender(string ExtenderName) { throw new NotImplementedException(); }
 		public object ExtenderNames { get { throw new NotImplementedException(); } }
 		public string ExtenderCATID { get { throw new NotImplementedException(); } }
@@ -197,7 +211,9 @@ namespace VisualStudio
 
 	public partial class ProjectItems : EnvDTE.ProjectItems
 	{
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 		public string Kind { get { throw new NotImplementedException(); } }
+		public System.Collections.IEnumerator GetEnumerator() { throw new NotImplementedException(); }
 		public EnvDTE.ProjectItem AddFromTemplate(string FileName, string Name) { throw new NotImplementedException(); }
 		public EnvDTE.ProjectItem AddFromDirectory(string Directory) { throw new NotImplementedException(); }
 		public EnvDTE.ProjectItem AddFolder(string Name, string Kind) { throw new NotImplementedException(); }
@@ -207,7 +223,11 @@ namespace VisualStudio
 	public partial class ProjectItem : EnvDTE.ProjectItem
 	{
 		public bool IsDirty { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+		public string get_FileNames(short index) { throw new NotImplementedException(); }
+		public short FileCount { get { throw new NotImplementedException(); } }
+		public EnvDTE.ProjectItems Collection { get { throw new NotImplementedException(); } }
 		public EnvDTE.Properties Properties { get { throw new NotImplementedException(); } }
+		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 		public string Kind { get { throw new NotImplementedException(); } }
 		public bool get_IsOpen(string ViewKind) { throw new NotImplementedException(); }
 		public object get_Extender(string ExtenderName) { throw new NotImplementedException(); }
@@ -218,6 +238,7 @@ namespace VisualStudio
 		public EnvDTE.FileCodeModel FileCodeModel { get { throw new NotImplementedException(); } }
 		public EnvDTE.Document Document { get { throw new NotImplementedException(); } }
 		public EnvDTE.Project SubProject { get { throw new NotImplementedException(); } }
+		public EnvDTE.Project ContainingProject { get { throw new NotImplementedException(); } }
 		public bool SaveAs(string NewFileName) { throw new NotImplementedException(); }
 		public void Remove() { throw new NotImplementedException(); }
 		public void ExpandView() { throw new NotImplementedException(); }
@@ -228,7 +249,9 @@ namespace VisualStudio
 	public partial class Properties : EnvDTE.Properties
 	{
 		public object Application { get { throw new NotImplementedException(); } }
+		public object Parent { get { throw new NotImplementedException(); } }
 		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
+		public System.Collections.IEnumerator GetEnumerator() { throw new NotImplementedException(); }
 	}
 
 	public partial class Property : EnvDTE.Property
@@ -237,6 +260,8 @@ namespace VisualStudio
 		public void set_IndexedValue(object Index1, object Index2, object Index3, object Index4, object value) { throw new NotImplementedException(); }
 		public short NumIndices { get { throw new NotImplementedException(); } }
 		public object Application { get { throw new NotImplementedException(); } }
+		public EnvDTE.Properties Parent { get { throw new NotImplementedException(); } }
+		public EnvDTE.Properties Collection { get { throw new NotImplementedException(); } }
 		public object Object { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
 		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
 	}
@@ -244,9 +269,12 @@ namespace VisualStudio
 	public partial class ConfigurationManager : EnvDTE.ConfigurationManager
 	{
 		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
+		public object Parent { get { throw new NotImplementedException(); } }
+		public int Count { get { throw new NotImplementedException(); } }
 		public object ConfigurationRowNames { get { throw new NotImplementedException(); } }
 		public object PlatformNames { get { throw new NotImplementedException(); } }
 		public object SupportedPlatforms { get { throw new NotImplementedException(); } }
+		public System.Collections.IEnumerator GetEnumerator() { throw new NotImplementedException(); }
 		public EnvDTE.Configurations ConfigurationRow(string Name) { throw new NotImplementedException(); }
 		public EnvDTE.Configurations AddConfigurationRow(string NewName, string ExistingName, bool Propagate) { throw new NotImplementedException(); }
 		public void DeleteConfigurationRow(string Name) { throw new NotImplementedException(); }
@@ -258,7 +286,9 @@ namespace VisualStudio
 	public partial class Configuration : EnvDTE.Configuration
 	{
 		public EnvDTE.DTE DTE { get { throw new NotImplementedException(); } }
+		public EnvDTE.ConfigurationManager Collection { get { throw new NotImplementedException(); } }
 		public EnvDTE.vsConfigurationType Type { get { throw new NotImplementedException(); } }
+		public object Owner { get { throw new NotImplementedException(); } }
 		public bool IsBuildable { get { throw new NotImplementedException(); } }
 		public bool IsRunable { get { throw new NotImplementedException(); } }
 		public bool IsDeployable { get { throw new NotImplementedException(); } }

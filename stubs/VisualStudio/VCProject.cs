@@ -25,7 +25,6 @@ namespace VisualStudio
 		public VCConfigurations Configurations { get { return this.configurations; } }
 		public References References { get { return this.references; } }
 		public string ProjectDirectory { get { return this.project.Folder + Path.DirectorySeparatorChar; } }
-		public string Name { get { return this.project.Name; } }
 
 		public void Save()
 		{

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Resources;
 using ObroVik.Projects.Common;
 
 namespace PelteLor
