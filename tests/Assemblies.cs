@@ -12,8 +12,8 @@ namespace Security.Tests
 	public static class Assemblies
 	{
 		/// <summary>
-		/// A class library at path, version 1.2.3.4, strong-named when signed, referencing the
-		/// given assemblies.
+		/// A class library at path, version 1.2.3.4, strong-named when signed (with the .snk beside
+		/// it, made when there is none), referencing the given assemblies.
 		/// </summary>
 		public static string Build(string path, bool signed, params string[] references)
 		{
@@ -22,8 +22,9 @@ namespace Security.Tests
 			if (signed)
 			{
 				string key = Path.ChangeExtension(path, ".snk");
-				using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
-					File.WriteAllBytes(key, rsa.ExportCspBlob(true));
+				if (!File.Exists(key))
+					using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024))
+						File.WriteAllBytes(key, rsa.ExportCspBlob(true));
 				options.CompilerOptions = "/keyfile:\"" + key + "\"";
 			}
 			string uses = string.Empty;

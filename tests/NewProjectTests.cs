@@ -42,24 +42,34 @@ namespace Security.Tests
 			InstallFor("9.0", "10.0");
 		}
 
-		void MakesEachLanguagesProject(string wizard, string module, string privileges)
+		/// <summary>
+		/// The wizard makes each language's project, with a new key or, given one, the user's key
+		/// (Company.snk), whose token the loader manifest carries.
+		/// </summary>
+		void MakesEachLanguagesProject(string wizard, string module, string privileges, bool existingKey)
 		{
+			string userKey = existingKey ? Path.Combine(Root, "keys/Company.snk") : null;
+			string userToken = existingKey ? Assemblies.Token(Assemblies.Build(Path.ChangeExtension(userKey, ".dll"), true)) : null;
 			foreach (Language language in Language.All)
 			{
 				string name = "My" + language.Choice + language.Version.Replace(".", "");
 				using (VisualStudio.Shell shell = new VisualStudio.Shell(language.Version))
 				{
-					Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, wizard, name, language.Choice, "Finish"));
+					Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, wizard, name, language.Choice, "Finish", userKey));
 
 					string folder = Path.Combine(Root, name);
-					foreach (string file in new[] {name + language.ProjectFile, module + language.ModuleFile, language.AssemblyInfo, "Icons.resx",
+					string key = existingKey ? "Company.snk" : name + ".snk";
+					foreach (string file in new[] {name + language.ProjectFile, module + language.ModuleFile, language.AssemblyInfo, "Icons.resx", key,
 						"Resources/SampleIcon1.ico", "Interops/Interop.SHDocVw.dll", "Interops/Microsoft.mshtml.dll",
 						"Loader/adxloader.dll", "Loader/adxloader64.dll", "Loader/adxloader.dll.manifest"})
 						Assert.True(File.Exists(Path.Combine(folder, file)), name + ": " + file);
 					foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
 						if (!file.EndsWith(".dll") && !file.EndsWith(".ico"))
 							Assert.False(placeholder.IsMatch(File.ReadAllText(file)), file + " keeps a placeholder");
-					Assert.Contains("privileges=\"" + privileges + "\"", File.ReadAllText(Path.Combine(folder, "Loader/adxloader.dll.manifest")));
+					string manifest = File.ReadAllText(Path.Combine(folder, "Loader/adxloader.dll.manifest"));
+					Assert.Contains("privileges=\"" + privileges + "\"", manifest);
+					string token = existingKey ? userToken : Assemblies.Token(Assemblies.Build(Path.Combine(folder, name + ".dll"), true));
+					Assert.Contains("name=\"" + name + ", PublicKeyToken=" + token + "\"", manifest);
 					Assert.Contains(name + "\\" + name + language.ProjectFile, File.ReadAllText(Path.Combine(Root, name + ".sln")));
 					Assert.Equal(Path.Combine(folder, module + language.ModuleFile), Assert.Single(shell.Dte.OpenedDocuments));
 				}
@@ -69,23 +79,23 @@ namespace Security.Tests
 		[Fact]
 		public void TheBarWizardMakesEachLanguagesProject()
 		{
-			MakesEachLanguagesProject("ADXIEBar", "IEBarModule", "user");
+			MakesEachLanguagesProject("ADXIEBar", "IEBarModule", "user", false);
 		}
 
 		[Fact]
 		public void TheToolbarWizardMakesEachLanguagesProject()
 		{
-			MakesEachLanguagesProject("ADXIEToolbar", "IEToolbarModule", "administrator");
+			MakesEachLanguagesProject("ADXIEToolbar", "IEToolbarModule", "administrator", false);
 		}
 
 		[Fact]
 		public void TheModuleWizardMakesEachLanguagesProject()
 		{
-			MakesEachLanguagesProject("ADXIEModule", "IEModule", "administrator");
+			MakesEachLanguagesProject("ADXIEModule", "IEModule", "administrator", false);
 		}
 
 		[Fact]
-		public void CancelLeavesNothingAndBackBacksOut()
+		public void CancelLeavesNothingBackBacksOutAndAnEmptyKeyPathIsRefused()
 		{
 			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
 			{
@@ -93,6 +103,8 @@ namespace Security.Tests
 				Assert.False(Directory.Exists(Path.Combine(Root, "Cancelled")));
 				Assert.Equal(EnvDTE.wizardResult.wizardResultBackOut, Wizards.NewProject(shell, Root, "ADXIEBar", "Back", "VB", "< Back"));
 				Assert.False(Directory.Exists(Path.Combine(Root, "Back")));
+				Assert.Equal("The '' file doesn't exist.", Assert.Throws<FileNotFoundException>(() => Wizards.NewProject(shell, Root, "ADXIEBar", "NoKey", "CSharp", "Finish", "")).Message);
+				Assert.False(Directory.Exists(Path.Combine(Root, "NoKey")));
 			}
 		}
 
@@ -130,9 +142,9 @@ namespace Security.Tests
 	{
 		/// <summary>
 		/// File, New Project with the wizard; the user picks the language and presses the button.
-		/// Message boxes fail the run.
+		/// Given a key file, the user chooses to use that existing key. Message boxes fail the run.
 		/// </summary>
-		internal static EnvDTE.wizardResult NewProject(VisualStudio.Shell shell, string root, string wizard, string name, string language, string button)
+		internal static EnvDTE.wizardResult NewProject(VisualStudio.Shell shell, string root, string wizard, string name, string language, string button, string existingKey = null)
 		{
 			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
 			List<string> messages = new List<string>();
@@ -142,6 +154,11 @@ namespace Security.Tests
 				if (dialog != null)
 				{
 					((RadioButton)typeof(OBDELIXWizUI).GetField(language).GetValue(dialog)).PerformClick();
+					if (existingKey != null)
+					{
+						dialog.RBChooseSNK.PerformClick();
+						dialog.tbExistingSNKFile.Text = existingKey;
+					}
 					User.Click(dialog, button);
 				}
 				else if (form.Modal)

@@ -75,10 +75,11 @@ namespace Security.Tests
 		public void AFailedBuildRegistersNothingAndAnUnknownProjectIsRefused()
 		{
 			List<string> messages = new List<string>();
+			string manifest = Manifest(Path.Combine(folder, "Loader"));
 			Pick(1536, messages);
 
 			Assert.Empty(messages);
-			Assert.Contains("name=\"MyBar\"", Manifest(Path.Combine(folder, "Loader")));
+			Assert.Equal(manifest, Manifest(Path.Combine(folder, "Loader")));
 
 			string fsharp = Path.Combine(Root, "Other/Other.fsproj");
 			Directory.CreateDirectory(Path.GetDirectoryName(fsharp));

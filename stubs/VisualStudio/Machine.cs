@@ -28,7 +28,7 @@ namespace VisualStudio
 		/// Installs Visual Studio <paramref name="version"/> into folder: its InstallDir with the
 		/// Extensibility Projects folder, each language's project and item template folders, the
 		/// public assemblies folder, and the .NET Framework and Windows SDK keys beside it, the SDK
-		/// with its bootstrapper packages (but no Windows tools such as sn.exe).
+		/// with its bootstrapper packages and sn.exe (the tools stand-in, which hands on to Mono's sn).
 		/// </summary>
 		public static void Setup(string version, string folder)
 		{
@@ -61,6 +61,7 @@ namespace VisualStudio
 				framework.SetValue("sdkInstallRootv2.0", sdk);
 			Package(sdk, "DotNetFX35", "Microsoft.Net.Framework.3.5", ".NET Framework 3.5");
 			Package(sdk, "WindowsInstaller3_1", "Microsoft.Windows.Installer.3.1", "Windows Installer 3.1");
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Machine).Assembly.Location), "tools.exe"), Path.Combine(MakeFolder(sdk, "Bin", string.Empty), "sn.exe"), true);
 		}
 
 		/// <summary>

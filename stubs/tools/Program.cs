@@ -1,6 +1,7 @@
-// Stand-in for the tools that Publish extracts and runs: ildasm.exe, ilasm.exe and signtool.exe.
-// One program, copied under each tool's name, does what the tool of its name does by handing on
-// to the machine's own: Mono's monodis and ilasm, and osslsigncode.
+// Stand-in for the tools that Publish extracts and runs: ildasm.exe, ilasm.exe and signtool.exe,
+// and for the SDK's sn.exe, which the new-project wizard runs. One program, copied under each
+// tool's name, does what the tool of its name does by handing on to the machine's own: Mono's
+// monodis, ilasm and sn, and osslsigncode.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -11,16 +12,18 @@ class Program
 {
 	static int Main(string[] args)
 	{
-		switch (Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location).ToLowerInvariant())
+		string name = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location).ToLowerInvariant();
+		switch (name)
 		{
 			case "ildasm":
 				return Ildasm(args);
 			case "ilasm":
-				return Run("ilasm", args);
+			case "sn":
+				return Run(name, args);
 			case "signtool":
 				return Signtool(args);
 		}
-		Console.Error.WriteLine("Run this program as ildasm.exe, ilasm.exe or signtool.exe.");
+		Console.Error.WriteLine("Run this program as ildasm.exe, ilasm.exe, signtool.exe or sn.exe.");
 		return 2;
 	}
 
