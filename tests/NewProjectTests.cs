@@ -85,7 +85,7 @@ namespace Security.Tests
 		[Fact]
 		public void TheToolbarWizardMakesEachLanguagesProject()
 		{
-			MakesEachLanguagesProject("ADXIEToolbar", "IEToolbarModule", "administrator", false);
+			MakesEachLanguagesProject("ADXIEToolbar", "IEToolbarModule", "administrator", true);
 		}
 
 		[Fact]

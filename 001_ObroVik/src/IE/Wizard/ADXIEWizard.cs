@@ -1544,10 +1544,12 @@ namespace ObroVik.IE.Wizard
 				manifestWriter.WriteStartElement("configuration");
 				manifestWriter.WriteStartElement("assemblyIdentity");
 				
-				// The public key token is read from "<assemblyName>.snk" one folder above Loader,
-				// i.e. the project folder. If no token comes back, the identity is written without
-				// a token, e.g. "MyBar" rather than "MyBar, PublicKeyToken=...".
-				string _keyToken = Common.Utilities.ExtractPublicKeyToken(Path.Combine(assemblyFolder, assemblyName + ".snk"));
+				// The public key token is read from the project's key one folder above Loader, i.e.
+				// the project folder: "<assemblyName>.snk" or the chosen key copied there under its
+				// own name. If no token comes back, the identity is written without a token, e.g.
+				// "MyBar" rather than "MyBar, PublicKeyToken=...".
+				string[] _keyFiles = Directory.GetFiles(assemblyFolder, "*.snk");
+				string _keyToken = _keyFiles.Length > 0 ? Common.Utilities.ExtractPublicKeyToken(_keyFiles[0]) : string.Empty;
 				if (_keyToken != string.Empty)
 					assemblyName = assemblyName + ", PublicKeyToken=" + _keyToken;
 
