@@ -33,7 +33,7 @@ namespace Security.Tests
 			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options,
 				"using System.Reflection;\n[assembly: AssemblyVersion(\"1.2.3.4\")]\n[assembly: AssemblyTitle(\"Title of " + Path.GetFileNameWithoutExtension(path) + "\")]\n"
 				+ "[assembly: AssemblyDescription(\"What it does\")]\n[assembly: AssemblyProduct(\"The Product\")]\n[assembly: AssemblyCompany(\"The Company\")]\n"
-				+ "public class " + Path.GetFileNameWithoutExtension(path).Replace(".", "") + " { " + uses + " }\n");
+				+ "public class " + Path.GetFileNameWithoutExtension(path).Replace(".", "").Replace(" ", "") + " { " + uses + " }\n");
 			Assert.True(results.Errors.Count == 0, results.Errors.Count > 0 ? results.Errors[0].ToString() : null);
 			return path;
 		}

@@ -12,7 +12,8 @@ namespace Security.Tests
 {
 	public class PublishTests : Sandbox
 	{
-		readonly string folder, solution, installer, signer;
+		readonly string signer;
+		string folder, solution, installer, project = "MyBar";
 		readonly List<string> messages = new List<string>();
 
 		public PublishTests()
@@ -31,7 +32,7 @@ namespace Security.Tests
 		/// </summary>
 		void Publish(Action<Form> act, Action<PreferencesForm> preferences = null, Action<PrerequisitesForm> prerequisites = null)
 		{
-			Wizards.Pick(solution, "MyBar", 1538, shell => { }, form =>
+			Wizards.Pick(solution, project, 1538, shell => { }, form =>
 			{
 				if (form is PublishForm)
 				{
@@ -114,6 +115,42 @@ namespace Security.Tests
 			foreach (string line in new[] {"Title: My Bar", "CancelButton: Stop Setup", "InstallationUrl: http://localhost/mybar/", "ProjectName: MyBar",
 				"ProductCode: " + Installers.ProductCode, "Privileges: user", "Language: 1033", "Version: 1.2.3", "ComponentId: " + Installers.ComponentId})
 				Assert.Contains(line, launcher);
+		}
+
+		[Fact]
+		public void AnotherInstallerAnHttpsUrlAndANameWithASpaceArePublishedAsGiven()
+		{
+			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
+				Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, Wizards.NewProject(shell, Root, "ADXIEBar", "My Bar", "CSharp", "Finish"));
+			folder = Path.Combine(Root, "My Bar");
+			solution = Path.Combine(Root, "My Bar.sln");
+			project = "My Bar";
+			Assemblies.Build(Path.Combine(folder, "bin/Debug/My Bar.dll"), false);
+			string first = Installers.Build(Path.Combine(Root, "first"), "First", "1.2.3", "1033", "My Bar.dll");
+			string second = Installers.Build(Path.Combine(Root, "second"), "Second", "1.2.3", "1033", "readme.txt", false);
+			string users = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "my bar");
+			Directory.CreateDirectory(users);
+			File.WriteAllText(Path.Combine(users, "mine.txt"), "the user's");
+
+			Publish(form =>
+			{
+				installer = first;
+				Choose(form);
+				installer = second;
+				Choose(form);
+				User.Named(form, "urlTbx").Text = "https://example.test/bar";
+				Sign(form, signer, "p\"ss");
+				((Button)User.Named(form, "publishBtn")).PerformClick();
+			});
+
+			Assert.Equal(new[] {"The project has just been published successfuly."}, messages);
+			Assert.Contains("installationUrl=\"https://example.test/bar/\"", File.ReadAllText(Path.Combine(folder, "Publish/version_info.xml")));
+			Assert.True(Installers.Signed(Published("my bar.exe")));
+			string launcher = Launch(Published("my bar.exe"));
+			Assert.Contains("InstallationUrl: https://example.test/bar/", launcher);
+			Assert.DoesNotContain("Stop Setup", launcher);
+			Assert.DoesNotContain(Installers.ComponentId, launcher);
+			Assert.Equal("the user's", File.ReadAllText(Path.Combine(users, "mine.txt")));
 		}
 
 		static string Launch(string exe)
@@ -201,7 +238,8 @@ namespace Security.Tests
 		{
 			Directory.CreateDirectory(Path.Combine(folder, "Publish"));
 			File.WriteAllText(Path.Combine(folder, "Publish/version_info.xml"), "<application name=\"old\">\n"
-				+ "  <product language=\"1033\">\n    <version name=\"1.2.3\" installationUrl=\"http://localhost/mybar/\" updateType=\"old\" />\n    <version name=\"1.0.0\" />\n  </product>\n"
+				+ "  <product language=\"1033\">\n    <version name=\"1.2.3\" installationUrl=\"http://localhost/mybar/\" updateType=\"old\">\n"
+				+ "      <preferences>\n        <showInstallUI>true</showInstallUI>\n        <webPage />\n      </preferences>\n    </version>\n    <version name=\"1.0.0\" />\n  </product>\n"
 				+ "  <product language=\"1031\">\n    <version name=\"1.2.3\" />\n  </product>\n</application>\n");
 
 			Publish(form => { Choose(form); Sign(form, signer, "p\"ss"); ((Button)User.Named(form, "publishBtn")).PerformClick(); });

@@ -164,6 +164,8 @@ namespace ObroVik.IE.Wizard
 				preferences.showInstallUI = true;
 				preferences.showUninstallUI = false;
 				preferences.webPage = string.Empty;
+				cancelText = string.Empty;
+				componentId = string.Empty;
                 productCodeTbx.Text = string.Empty;
                 tbIcon.Text = string.Empty;
 
@@ -290,6 +292,8 @@ namespace ObroVik.IE.Wizard
 										langTbx.Text = language.ToString() + " - " + CultureInfo.InstalledUICulture.EnglishName;
 									}
 								}
+								MsiInterop.MsiCloseHandle(record);
+								record = IntPtr.Zero;
 							}
 						}
 						finally
@@ -340,6 +344,8 @@ namespace ObroVik.IE.Wizard
 										break;
 									}
 								}
+								MsiInterop.MsiCloseHandle(record);
+								record = IntPtr.Zero;
 							}
 						}
 						finally
@@ -378,6 +384,8 @@ namespace ObroVik.IE.Wizard
 										throw new Win32Exception((int)result);
 									fileId = buffer.ToString();
 								}
+								MsiInterop.MsiCloseHandle(record);
+								record = IntPtr.Zero;
 							}
 						}
 						finally
@@ -411,6 +419,8 @@ namespace ObroVik.IE.Wizard
 										throw new Win32Exception((int)result);
 									componentId = buffer.ToString();
 								}
+								MsiInterop.MsiCloseHandle(record);
+								record = IntPtr.Zero;
 							}
 						}
 						finally
@@ -491,7 +501,7 @@ namespace ObroVik.IE.Wizard
 				url = url.Replace("\\", "/");
 				if (!url.EndsWith("/", true, CultureInfo.InvariantCulture))
 					url += "/";
-				if (!url.StartsWith("http://", true, CultureInfo.InvariantCulture))
+				if (!url.StartsWith("http://", true, CultureInfo.InvariantCulture) && !url.StartsWith("https://", true, CultureInfo.InvariantCulture))
 					url = "http://" + url;
 				this.urlTbx.Text = url;
 
@@ -545,7 +555,7 @@ namespace ObroVik.IE.Wizard
 					string componentsUrl = applicationUrl + "/prerequisites";
 					// GeneratePrerequisites shows its own errors and does not rethrow, so
 					// publishing continues without a setup program.
-					GeneratePrerequisites(prerequisitesPath, exeFileName, applicationUrl, componentsUrl, CultureInfo.GetCultureInfo(language).EnglishName);
+					GeneratePrerequisites(prerequisitesPath, exeFileName, applicationUrl, componentsUrl, CultureInfo.GetCultureInfo(language).Name);
 				}
 				toolStripProgressBar.Value += 1;
 
@@ -555,13 +565,13 @@ namespace ObroVik.IE.Wizard
 				if (File.Exists(path))
 					File.Move(path, Path.Combine(verDir, "setup.exe"));
 				
-				// Scratch folder for the extracted tools, a per-project subfolder of the user's
-				// Documents. It is wiped before use and removed again in the finally below, even
-				// when a step fails.
+				// Scratch folder for the extracted tools, a new subfolder of the user's Documents
+				// named after the project, so that no folder of the user's is taken. It is removed
+				// again in the finally below, even when a step fails.
 				string hackDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 				if (!Directory.Exists(hackDir))
 					Directory.CreateDirectory(hackDir);
-				hackDir = Path.Combine(hackDir, project.Name.ToLowerInvariant());
+				hackDir = Path.Combine(hackDir, project.Name.ToLowerInvariant() + "." + Path.GetRandomFileName());
 				if (Directory.Exists(hackDir))
 					Directory.Delete(hackDir, true);
 				if (!Directory.Exists(hackDir))
@@ -595,7 +605,7 @@ namespace ObroVik.IE.Wizard
 					UpdateBootstraperResources(hackDir);
 
 					path = Path.Combine(hackDir, "ilasm.exe");
-					ProcessFile(path, "bootstrapper.il /exe /nologo /quiet /output:" + exeFileName);
+					ProcessFile(path, "bootstrapper.il /exe /nologo /quiet /output:\"" + exeFileName + "\"");
 
 					path = Path.Combine(hackDir, exeFileName);
 					string destPath = Path.Combine(verDir, exeFileName);
@@ -622,7 +632,7 @@ namespace ObroVik.IE.Wizard
 						if (string.IsNullOrEmpty(password))
 						{
 							ProcessFile(path, "sign /f \"" + certPath + "\" \"" + destPath + "\"");
-							destPath = Path.Combine(prerequisitesPath, "setup.exe");
+							destPath = Path.Combine(verDir, "setup.exe");
 							if (File.Exists(destPath))
 								ProcessFile(path, "sign /f \"" + certPath + "\" \"" + destPath + "\"");
 							destPath = Path.Combine(verDir, Path.GetFileName(databasePath));
@@ -634,7 +644,7 @@ namespace ObroVik.IE.Wizard
 							// QuoteArgument keeps quotes and backslashes in the password intact on
 							// signtool's command line.
 							ProcessFile(path, "sign /f \"" + certPath + "\" /p " + QuoteArgument(password) + " \"" + destPath + "\"");
-							destPath = Path.Combine(prerequisitesPath, "setup.exe");
+							destPath = Path.Combine(verDir, "setup.exe");
 							if (File.Exists(destPath))
 								ProcessFile(path, "sign /f \"" + certPath + "\" /p " + QuoteArgument(password) + " \"" + destPath + "\"");
 							destPath = Path.Combine(verDir, Path.GetFileName(databasePath));
@@ -832,7 +842,9 @@ namespace ObroVik.IE.Wizard
 														{
 															if (xmlReader.Read())
 															{
-																preferences.webPage = (xmlReader.Value == null) ? string.Empty : xmlReader.Value;
+																// An empty element is followed by whitespace, which
+																// is no page.
+																preferences.webPage = (xmlReader.Value == null) ? string.Empty : xmlReader.Value.Trim();
 															}
 														}
 													}
@@ -1135,9 +1147,12 @@ namespace ObroVik.IE.Wizard
 				processInfo.StartInfo.CreateNoWindow = true;
 				processInfo.StartInfo.RedirectStandardError = true;
 				processInfo.Start();
+				// The error text is read before waiting, so a tool that writes much of it does not
+				// block on a full pipe.
+				string error = processInfo.StandardError.ReadToEnd();
 				processInfo.WaitForExit();
 				if (processInfo.ExitCode != 0)
-					throw new InvalidOperationException(processInfo.StandardError.ReadToEnd());
+					throw new InvalidOperationException(error);
 			}
 			finally
 			{
