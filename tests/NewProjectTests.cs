@@ -95,7 +95,7 @@ namespace Security.Tests
 		}
 
 		[Fact]
-		public void CancelLeavesNothingBackBacksOutAndAnEmptyKeyPathIsRefused()
+		public void CancelLeavesNothingBackBacksOutAndAnEmptyKeyPathOrATakenFolderIsRefused()
 		{
 			using (VisualStudio.Shell shell = new VisualStudio.Shell("9.0"))
 			{
@@ -105,6 +105,13 @@ namespace Security.Tests
 				Assert.False(Directory.Exists(Path.Combine(Root, "Back")));
 				Assert.Equal("The '' file doesn't exist.", Assert.Throws<FileNotFoundException>(() => Wizards.NewProject(shell, Root, "ADXIEBar", "NoKey", "CSharp", "Finish", "")).Message);
 				Assert.False(Directory.Exists(Path.Combine(Root, "NoKey")));
+				Assert.False(shell.Dte.SuppressUI);
+
+				File.WriteAllText(Path.Combine(Root, "Taken"), "a file of the user's");
+				List<string> messages = new List<string>();
+				Assert.Equal(EnvDTE.wizardResult.wizardResultFailure, Wizards.NewProject(shell, Root, "ADXIEBar", "Taken", "CSharp", "Finish", null, messages));
+				Assert.Contains("already exists", Assert.Single(messages));
+				Assert.Equal("a file of the user's", File.ReadAllText(Path.Combine(Root, "Taken")));
 			}
 		}
 
@@ -142,12 +149,14 @@ namespace Security.Tests
 	{
 		/// <summary>
 		/// File, New Project with the wizard; the user picks the language and presses the button.
-		/// Given a key file, the user chooses to use that existing key. Message boxes fail the run.
+		/// Given a key file, the user chooses to use that existing key. Message boxes are answered
+		/// OK and kept in messages; without it they fail the run.
 		/// </summary>
-		internal static EnvDTE.wizardResult NewProject(VisualStudio.Shell shell, string root, string wizard, string name, string language, string button, string existingKey = null)
+		internal static EnvDTE.wizardResult NewProject(VisualStudio.Shell shell, string root, string wizard, string name, string language, string button, string existingKey = null, List<string> messages = null)
 		{
 			EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultFailure;
-			List<string> messages = new List<string>();
+			bool expectNone = messages == null;
+			messages = messages ?? new List<string>();
 			User.Answering(() => result = shell.NewProject(wizard, name, root), form =>
 			{
 				OBDELIXWizUI dialog = form as OBDELIXWizUI;
@@ -167,7 +176,8 @@ namespace Security.Tests
 					User.Click(form, "OK");
 				}
 			});
-			Assert.Empty(messages);
+			if (expectNone)
+				Assert.Empty(messages);
 			return result;
 		}
 

@@ -142,30 +142,34 @@ namespace ObroVik.IE.Wizard
 				if (Common.Utilities.CompareOBDELIXStrings(((string)customParams[2]).Trim(), "WIZARD_UI = TRUE"))
 					wizard_UI = true;
 
-				// SuppressUI is switched on only for the duration of generation and then restored.
-				// An exception thrown in between leaves it on.
+				// SuppressUI is switched on only for the duration of generation and then restored,
+				// also when generation throws.
 				bool _suppressUI = application.SuppressUI;
 				application.SuppressUI = true;
-
-				string _customParam;
-				_customParam = ((string)customParams[0]).Trim();
-				if (Common.Utilities.CompareOBDELIXStrings(_customParam, "WIZARD_NAME = ADXIEBARWIZ"))
+				try
 				{
-					retval = NewProject(OBDELIXNewProjectType.IEBar, _projectName, _projectLocation, _vsInstallDirectory, 
-						_exclusiveProject, _newSolutionName, _runSilent, customParams, obdelixRootPath, sdkRoot);
-				}				
-				else if (Common.Utilities.CompareOBDELIXStrings(_customParam, "WIZARD_NAME = ADXIETOOLBARWIZ"))
+					string _customParam;
+					_customParam = ((string)customParams[0]).Trim();
+					if (Common.Utilities.CompareOBDELIXStrings(_customParam, "WIZARD_NAME = ADXIEBARWIZ"))
+					{
+						retval = NewProject(OBDELIXNewProjectType.IEBar, _projectName, _projectLocation, _vsInstallDirectory, 
+							_exclusiveProject, _newSolutionName, _runSilent, customParams, obdelixRootPath, sdkRoot);
+					}				
+					else if (Common.Utilities.CompareOBDELIXStrings(_customParam, "WIZARD_NAME = ADXIETOOLBARWIZ"))
+					{
+						retval = NewProject(OBDELIXNewProjectType.IEToolBand, _projectName, _projectLocation, _vsInstallDirectory, 
+							_exclusiveProject, _newSolutionName, _runSilent, customParams, obdelixRootPath, sdkRoot);
+					}				
+					else if (Common.Utilities.CompareOBDELIXStrings(_customParam, "WIZARD_NAME = ADXIEMODULEWIZ"))
+					{
+						retval = NewProject(OBDELIXNewProjectType.IEModule, _projectName, _projectLocation, _vsInstallDirectory, 
+							_exclusiveProject, _newSolutionName, _runSilent, customParams, obdelixRootPath, sdkRoot);
+					}				
+				}
+				finally
 				{
-					retval = NewProject(OBDELIXNewProjectType.IEToolBand, _projectName, _projectLocation, _vsInstallDirectory, 
-						_exclusiveProject, _newSolutionName, _runSilent, customParams, obdelixRootPath, sdkRoot);
-				}				
-				else if (Common.Utilities.CompareOBDELIXStrings(_customParam, "WIZARD_NAME = ADXIEMODULEWIZ"))
-				{
-					retval = NewProject(OBDELIXNewProjectType.IEModule, _projectName, _projectLocation, _vsInstallDirectory, 
-						_exclusiveProject, _newSolutionName, _runSilent, customParams, obdelixRootPath, sdkRoot);
-				}				
-
-				application.SuppressUI = _suppressUI;
+					application.SuppressUI = _suppressUI;
+				}
 			}
 			else if (String.Compare(wizTypeGUID, "{0F90E1D1-4999-11D1-B6D1-00A0C90F2744}", true) == 0)
 			{
@@ -368,10 +372,10 @@ namespace ObroVik.IE.Wizard
 			{
 				n++;
 				_projectItem = _projectItems.Item(n);
+				_filecode = null;
 				try 
 				{
-					// FileCodeModel can throw for non-code items. _filecode keeps its previous
-					// value in that case, because it is not reset on each pass.
+					// FileCodeModel can throw for non-code items; _filecode then stays null.
 					_filecode = _projectItem.FileCodeModel;
 				} 
 				catch 
@@ -1782,6 +1786,7 @@ namespace ObroVik.IE.Wizard
 			catch (Exception x) 
 			{
 				Common.OBDELIXExceptionManager.ShowError(this, x);
+				return EnvDTE.wizardResult.wizardResultFailure;
 			}
 
 			switch (_diagRslt)
@@ -2519,8 +2524,9 @@ namespace ObroVik.IE.Wizard
 		}
 
 		/// <summary>
-		/// Reads the file through a copy named temp.dll in the same folder, which is deleted
-		/// afterwards. If copying fails and no such file exists, null is returned.
+		/// Reads the file through a copy named temp.dll in the same folder, which replaces an
+		/// existing one and is deleted afterwards. If copying fails and no such file exists, null
+		/// is returned.
 		/// </summary>
 		byte[] LoadFile(string filename)
 		{
@@ -2532,7 +2538,7 @@ namespace ObroVik.IE.Wizard
 				_tempDLL = Path.Combine(Path.GetDirectoryName(filename), "temp.dll");
 				try 
 				{
-					File.Copy(filename, _tempDLL);
+					File.Copy(filename, _tempDLL, true);
 				} 
 				catch {}
 				if (File.Exists(_tempDLL))
@@ -2646,7 +2652,7 @@ namespace ObroVik.IE.Wizard
 					string publicToken = string.Empty;
 					newPath = Path.GetFullPath(newPath);
 					byte[] fileContent = LoadFile(newPath);
-					if (fileContent.Length > 0)
+					if (fileContent != null && fileContent.Length > 0)
 					{
 						Assembly currentAsm = Assembly.Load(fileContent);
 
