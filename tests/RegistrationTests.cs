@@ -1,8 +1,10 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.Win32;
 using ObroVik.Projects.Common;
 using Xunit;
 
@@ -146,6 +148,42 @@ namespace Security.Tests
 				Path.Combine(folder, "MyBar.csproj"), string.Empty, "0123456789abcdef", "Old", false, false));
 			Assert.Contains("name=\"MyBar\"", Manifest(bin));
 			Assert.Contains("name=\"MyBar\"", Manifest(Path.Combine(folder, "Loader")));
+		}
+
+		[Fact]
+		public void RegisteringAnXllUnderANewNameReplacesTheExcelEntryOfItsOldName()
+		{
+			string typeLibrary = Path.Combine(Root, "EXCEL.EXE");
+			File.WriteAllText(typeLibrary, "Excel");
+			using (RegistryKey library = Registry.ClassesRoot.CreateSubKey(@"TypeLib\{00020813-0000-0000-C000-000000000046}\1.6"))
+			{
+				library.SetValue(string.Empty, "Microsoft Excel 12.0 Object Library");
+				library.CreateSubKey(@"0\win32").SetValue(string.Empty, typeLibrary);
+			}
+			string bin = Path.GetDirectoryName(output);
+			string xll = Path.Combine(bin, "NewXll.dll");
+			Directory.CreateDirectory(bin);
+			CompilerResults results = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(new string[0], xll),
+				"namespace ObroVik.MSO { public class ADXXLLModule { public bool LoadAtStartup { get { return true; } } public void Dispose() { } } }\n"
+				+ "public class NewXll : ObroVik.MSO.ADXXLLModule { }\n");
+			Assert.Empty(results.Errors);
+			File.Copy(Path.Combine(folder, "Loader/adxloader.dll.manifest"), Path.Combine(bin, "adxloader.dll.manifest"));
+			string options = @"Software\Microsoft\Office\12.0\Excel\Options";
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(options))
+			{
+				key.SetValue("OPEN", "/R \"" + Path.Combine(bin, "adxloader.OldXll.dll") + "\"");
+				key.SetValue("OPEN1", "/R \"other.xll\"");
+			}
+
+			Assert.Null(new Registrator().RegisterAssembly((int)OBDELIXRuntimeType.InternetExplorer, 1, folder, "Debug", xll, Registrator.CSharpProjectKind,
+				Path.Combine(folder, "MyBar.csproj"), string.Empty, string.Empty, "OldXll", false, false));
+
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(options))
+			{
+				Assert.Equal("/R \"other.xll\"", key.GetValue("OPEN"));
+				Assert.Equal("/R \"" + Path.Combine(bin, "adxloader.NewXll.dll") + "\"", key.GetValue("OPEN1"));
+				Assert.Null(key.GetValue("OPEN2"));
+			}
 		}
 	}
 }

@@ -1071,6 +1071,7 @@ namespace ObroVik.Projects.Common
 			{
 				BuildMode mode = (BuildMode)bMode;
 				this.primaryOutput = primaryOutput;
+				this.manifestAssemblyName = manifestAssemblyName;
 				OBDELIXRuntimeType prjRtmType = (OBDELIXRuntimeType)rtmType;
 				if(prjRtmType != OBDELIXRuntimeType.VSTOCompatible)
 				{
