@@ -105,6 +105,19 @@ namespace Security.Tests
 		}
 
 		[Fact]
+		public void AFolderOfTheUsersGetsTheSetupBesideItsFilesAndItsProjectStays()
+		{
+			Build();
+
+			List<string> messages = CreateSetup(form => { form.Controls.Find("tbOutputDir", true)[0].Text = folder; User.Click(form, "Next >"); User.Click(form, "Finish"); });
+
+			Assert.Empty(messages);
+			Assert.True(File.Exists(Path.Combine(folder, "MyBar.csproj")));
+			Assert.True(File.Exists(Path.Combine(folder, "MyBarSetup(0).vdproj")));
+			Assert.Contains("MyBar\\MyBar.csproj", File.ReadAllText(solution));
+		}
+
+		[Fact]
 		public void AProjectThatIsNotBuiltHasNoSetup()
 		{
 			List<string> messages = CreateSetup(form => Assert.True(false, "no wizard for a project that is not built"));

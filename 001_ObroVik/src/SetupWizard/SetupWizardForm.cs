@@ -702,10 +702,12 @@ namespace ObroVik.SetupWizard
                 for(int i = 1; i <= solution.Projects.Count; i++)
                 {
                     prj = solution.Projects.Item(i);
-                    // A project already living in the target folder is removed from the solution,
-                    // because the folder is deleted below. A different project with the same name
-                    // instead stops the wizard.
-                    if (Projects.Common.Utilities.CompareOBDELIXStrings(Path.GetDirectoryName(prj.FileName).ToLowerInvariant(), outputDir.ToLowerInvariant()))
+                    // A project already living in the target folder, beside the setup file that is
+                    // replaced, is removed from the solution, because the folder is deleted below. A
+                    // different project with the same name instead stops the wizard. Items without a
+                    // file, such as solution folders, live in no folder.
+                    if (File.Exists(setupFilePath) && !string.IsNullOrEmpty(prj.FileName) &&
+                        Projects.Common.Utilities.CompareOBDELIXStrings(Path.GetDirectoryName(prj.FileName).ToLowerInvariant(), outputDir.ToLowerInvariant()))
                     {
                         solution.Remove(prj);
                         break;
@@ -721,9 +723,11 @@ namespace ObroVik.SetupWizard
                     }
                 }
 
-                // The folder is cleared so no files from an earlier run remain. Deletion failures
-                // are ignored, and the folder is recreated only if it is actually gone.
-                if (Directory.Exists(outputDir))
+                // The folder of a setup project that is replaced is cleared so no files from the
+                // earlier run remain; a folder without that setup file is the user's and is kept.
+                // Deletion failures are ignored, and the folder is recreated only if it is
+                // actually gone.
+                if (File.Exists(setupFilePath))
                 {
                     try
                     {
