@@ -62,6 +62,9 @@ namespace ObroVik.IE.Wizard
         [DllImport("User32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern IntPtr LoadBitmap(IntPtr hInstance, IntPtr pName);
 
+        [DllImport("Gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
+
         [DllImport("Shell32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr ExtractIcon(IntPtr hInstance, [MarshalAs(UnmanagedType.LPWStr)]string strFileName, uint uiIconIndex);
 
@@ -1046,14 +1049,14 @@ namespace ObroVik.IE.Wizard
                 string log = string.Empty;
                 try
                 {
-                    // The file is truncated before writing. If IndexOf returns -1, Insert throws
-                    // and the file is left empty.
-                    fs = new FileStream(projectFile, FileMode.Truncate, FileAccess.ReadWrite);
-                    sw = new StreamWriter(fs, Encoding.Default);
+                    // The content is changed before the file is truncated, so a project without
+                    // OutputType, where Insert throws, keeps its file as it was.
                     int pos = content.IndexOf("<OutputType>");
                     // The factory guid is placed before the project kind, ahead of OutputType.
                     content = content.Insert(pos, "<ProjectTypeGuids>" + OBDELIXConstants.guidProjectFactory.ToString("B").ToUpperInvariant() +
                         ";" + projectKind + "</ProjectTypeGuids>\r\n    ");
+                    fs = new FileStream(projectFile, FileMode.Truncate, FileAccess.ReadWrite);
+                    sw = new StreamWriter(fs, Encoding.Default);
                     sw.Write(content);
                     sw.Flush();
                 }
@@ -1309,9 +1312,10 @@ namespace ObroVik.IE.Wizard
                     IntPtr hBitmap = LoadBitmap(hDllModule, new IntPtr(Convert.ToInt32(id)));
                     if (hBitmap == IntPtr.Zero)
                         throw new Win32Exception();
-                    // FromHbitmap copies the image, and the GDI handle from LoadBitmap is not
-                    // released here.
-                    return Image.FromHbitmap(hBitmap);
+                    // FromHbitmap copies the image, so the GDI handle from LoadBitmap is released.
+                    Bitmap bitmap = Image.FromHbitmap(hBitmap);
+                    DeleteObject(hBitmap);
+                    return bitmap;
                 }
             }
             catch (System.Exception ex)
@@ -1738,9 +1742,9 @@ namespace ObroVik.IE.Wizard
             string dir = Path.Combine(templatesDir, @"ObroVikItems");
             if (Directory.Exists(dir))
             {
-                // Files are counted across the whole templates folder, not just ObroVikItems. An
-                // empty ObroVikItems folder is deleted and the default folder is used instead.
-                string[] fileList = Directory.GetFiles(templatesDir, @"*", SearchOption.AllDirectories);
+                // Files are counted in ObroVikItems and its subfolders. An empty ObroVikItems
+                // folder is deleted and the default folder is used instead.
+                string[] fileList = Directory.GetFiles(dir, @"*", SearchOption.AllDirectories);
                 if (fileList.Length > 0)
                 {
                     bObroVikItems = true;

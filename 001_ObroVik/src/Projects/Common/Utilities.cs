@@ -1311,6 +1311,7 @@ namespace ObroVik.Projects.Common{
 			byte[] result = new byte[stm.Length];
 
 			stm.Read(result, 0, (int)stm.Length);
+			stm.Close();
 			return result;
 		}
 
@@ -1320,6 +1321,7 @@ namespace ObroVik.Projects.Common{
 			byte[] result = new byte[stm.Length];
 
 			stm.Read(result, 0, (int)stm.Length);
+			stm.Close();
 			return System.Text.Encoding.UTF8.GetString(result);
 		}
 
