@@ -45,6 +45,7 @@ namespace Security.Tests
 		public void UninstallRemovesTheProductAndKeepsOtherProducts()
 		{
 			Assert.Equal(0, RunPelteLor("Install", product, "1", "0", "1"));
+			Assert.NotNull(Registry.ClassesRoot.OpenSubKey(@"ADXNET.ADXIEWizard\CLSID"));
 			Registry.LocalMachine.CreateSubKey(Products + @"\Other").Close();
 			Registry.LocalMachine.CreateSubKey(Folders + @"\Other").Close();
 			Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Add-in Express\User Settings\Add-in Express 2010 for Internet Explorer").Close();
@@ -53,6 +54,8 @@ namespace Security.Tests
 			Assert.Equal(0, RunPelteLor("Uninstall", product, "\"#1\"", "\"#0\"", "\"#1\""));
 
 			Assert.Null(Registry.LocalMachine.OpenSubKey(Product));
+			Assert.Null(Registry.ClassesRoot.OpenSubKey("ADXNET.ADXIEWizard"));
+			Assert.Empty(Registry.ClassesRoot.OpenSubKey("CLSID").GetSubKeyNames());
 			Assert.NotNull(Registry.LocalMachine.OpenSubKey(Products + @"\Other"));
 			Assert.Null(Registry.LocalMachine.OpenSubKey(Folders + @"\Add-in Express 2010 for Internet Explorer"));
 			Assert.NotNull(Registry.LocalMachine.OpenSubKey(Folders + @"\Other"));
