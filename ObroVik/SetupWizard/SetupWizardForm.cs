@@ -1044,7 +1044,7 @@ namespace ObroVik.SetupWizard
 
             private DTEWindow(DTE dte)
             {
-                this.handle = new IntPtr((int)dte.MainWindow.HWnd);
+                this.handle = dte.MainWindow.HWnd;
             }
 
             public IntPtr Handle

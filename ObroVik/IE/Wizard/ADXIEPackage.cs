@@ -331,7 +331,7 @@ namespace ObroVik.IE.Wizard
             {
                 // This needs the DTE from Initialize. Before that, or if the DTE was not obtained,
                 // application is null and the getter throws.
-                return new IntPtr((int)application.MainWindow.HWnd);
+                return application.MainWindow.HWnd;
             }
         }
 

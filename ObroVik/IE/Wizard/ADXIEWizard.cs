@@ -38,7 +38,7 @@ namespace ObroVik.IE.Wizard
 		{
 			get
 			{
-				return new IntPtr((int)((EnvDTE._DTE)application).MainWindow.HWnd);
+				return ((EnvDTE._DTE)application).MainWindow.HWnd;
 			}
 		}
 
@@ -197,15 +197,15 @@ namespace ObroVik.IE.Wizard
 					// The project is found by name among the solution projects, which are 1-based.
 					// When the projectItems passed in belong elsewhere, e.g. a subfolder, they are
 					// replaced with the project's top-level items.
-					for(int i=1;i<=((EnvDTE._Solution)application.Solution).Projects.Count;i++)
+					for(int i=1;i<=application.Solution.Projects.Count;i++)
 					{
-						if (((EnvDTE._Solution)application.Solution).Projects.Item(i).Name == _projectName)
+						if (application.Solution.Projects.Item(i).Name == _projectName)
 						{
-							_projectKind = ((EnvDTE._Solution)application.Solution).Projects.Item(i).Kind;
+							_projectKind = application.Solution.Projects.Item(i).Kind;
 							// When no project matches, _projectKind stays empty and the switch
 							// below throws.
-							if (projectItems.Parent != ((EnvDTE._Solution)application.Solution).Projects.Item(i))
-								projectItems = ((EnvDTE._Solution)application.Solution).Projects.Item(i).ProjectItems;
+							if (projectItems.Parent != application.Solution.Projects.Item(i))
+								projectItems = application.Solution.Projects.Item(i).ProjectItems;
 							break;
 						}
 					}
@@ -420,7 +420,7 @@ namespace ObroVik.IE.Wizard
 				Assembly ieAsm = Assembly.LoadFrom(ieAssembly);
 				Type _moduleType = ieAsm.GetType("ObroVik.IE.ADXIEModule", true, true);
 
-				ProcessItems((object)project, _moduleType, ref rst);
+				ProcessItems(project, _moduleType, ref rst);
 			} 
 			catch (Exception x) 
 			{
@@ -708,7 +708,7 @@ namespace ObroVik.IE.Wizard
 						string _projectFileName = project.FileName;
 						try 
 						{
-							((EnvDTE._Solution)application.Solution).Remove(project);
+							application.Solution.Remove(project);
 							fStream = new FileStream(_projectFileName, FileMode.Truncate, FileAccess.ReadWrite);
 							sw = new StreamWriter(fStream, Encoding.Default);
 							sw.Write(orgProject.Insert(lastPos, templateData));
@@ -723,7 +723,7 @@ namespace ObroVik.IE.Wizard
 							// Reloading happens in the finally block, so the project is added back
 							// even if the write fails. The caller must use the returned Project,
 							// because the object passed in belongs to the unloaded instance.
-							project = ((EnvDTE._Solution)application.Solution).AddFromFile(_projectFileName, false);
+							project = application.Solution.AddFromFile(_projectFileName, false);
 						}
 					}
 				}
@@ -1699,8 +1699,8 @@ namespace ObroVik.IE.Wizard
 				// creating solution
 				if (!_exclusiveSLN)
 				{	
-					if (((EnvDTE._Solution)slnAsObject).FullName != string.Empty)
-						newSolutionName = Path.GetFileNameWithoutExtension(((EnvDTE._Solution)slnAsObject).FullName);
+					if (slnAsObject.FullName != string.Empty)
+						newSolutionName = Path.GetFileNameWithoutExtension(slnAsObject.FullName);
 					else 
 						newSolutionName = newProjectName;
 				}
@@ -1720,7 +1720,7 @@ namespace ObroVik.IE.Wizard
 				if (!Directory.Exists(newProjectLocation))
 					Directory.CreateDirectory(newProjectLocation);
 				// With no open solution, the project always goes into a new solution of its own.
-				if (!exclusiveProject && string.IsNullOrEmpty(((EnvDTE._Solution)slnAsObject).FullName))
+				if (!exclusiveProject && string.IsNullOrEmpty(slnAsObject.FullName))
 					exclusiveProject = true;
 				if (exclusiveProject)
 				{
@@ -1729,18 +1729,18 @@ namespace ObroVik.IE.Wizard
 						// A solution name from the IDE means the solution file goes one level
 						// above the project folder; otherwise it sits inside the project folder.
 						string slnPath = Path.GetFullPath(Path.Combine(newProjectLocation, @"..\"));
-						((EnvDTE._Solution)slnAsObject).Create(slnPath, newSolutionName);
-						((EnvDTE._Solution)slnAsObject).SaveAs(Path.Combine(slnPath, newSolutionName + ".sln"));
+						slnAsObject.Create(slnPath, newSolutionName);
+						slnAsObject.SaveAs(Path.Combine(slnPath, newSolutionName + ".sln"));
 					}
 					else 
 					{
-						((EnvDTE._Solution)slnAsObject).Create(newProjectLocation, newSolutionName);
-						((EnvDTE._Solution)slnAsObject).SaveAs(Path.Combine(newProjectLocation, newSolutionName + ".sln"));
+						slnAsObject.Create(newProjectLocation, newSolutionName);
+						slnAsObject.SaveAs(Path.Combine(newProjectLocation, newSolutionName + ".sln"));
 					}
 				}
 
 				// modify snk
-				_path = ((EnvDTE._Solution)slnAsObject).FileName;
+				_path = slnAsObject.FileName;
                 if (string.IsNullOrEmpty(snkFileName))
                     snkFileName = newProjectName + ".snk";
 
@@ -1861,7 +1861,7 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = ((EnvDTE._Solution)slnAsObject).AddFromFile(_projectFileName, exclusiveProject);
+						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
 						SaveSolutionSafely(slnAsObject, _path);
 					}
 					else if (wizUI.VB.Checked)
@@ -1938,7 +1938,7 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = ((EnvDTE._Solution)slnAsObject).AddFromFile(_projectFileName, exclusiveProject);
+						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
 						SaveSolutionSafely(slnAsObject, _path);
 					}
 					else if (wizUI.CPP.Checked)
@@ -2062,7 +2062,7 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = ((EnvDTE._Solution)slnAsObject).AddFromFile(_projectFileName, exclusiveProject);
+						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
 						// For VS 10.0 a C++ project in a new solution is saved, closed and
 						// reopened, and then the first project of that solution becomes the
 						// working project.
@@ -2071,9 +2071,9 @@ namespace ObroVik.IE.Wizard
 							if (exclusiveProject)
 							{
 								SaveSolutionSafely(slnAsObject, _path);
-								((EnvDTE._Solution)slnAsObject).Close(false);
-								((EnvDTE._Solution)slnAsObject).Open(_path);
-								prjAsObject = ((EnvDTE._Solution)slnAsObject).Projects.Item(1);
+								slnAsObject.Close(false);
+								slnAsObject.Open(_path);
+								prjAsObject = slnAsObject.Projects.Item(1);
 							}
 						} 
 						else 
@@ -2148,7 +2148,7 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = ((EnvDTE._Solution)slnAsObject).AddFromFile(_projectFileName, exclusiveProject);
+						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
 						SaveSolutionSafely(slnAsObject, _path);
 					}
 					else if (wizUI.Chrome.Checked)
@@ -2224,7 +2224,7 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = ((EnvDTE._Solution)slnAsObject).AddFromFile(_projectFileName, exclusiveProject);
+						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
 						SaveSolutionSafely(slnAsObject, _path);
 					}
 					EnvDTE.Window windowObject = application.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer);

@@ -174,7 +174,7 @@ namespace ObroVik.IE.Wizard
 				pathTbx.Text = openFileDialog.FileName.Trim();
                 if (File.Exists(pathTbx.Text))
                 {
-                    IntPtr handle = (IntPtr)0;
+                    IntPtr handle = IntPtr.Zero;
                     MsiError result = MsiError.NoError;
                     IntPtr view = IntPtr.Zero;
                     IntPtr fileView = IntPtr.Zero;
@@ -1322,8 +1322,8 @@ namespace ObroVik.IE.Wizard
 			{
 				cryptBlobNameAsn = default(CAPIBase.CRYPTOAPI_BLOB);
 				cryptBlobNameAsn.cbData = (uint)x500DistinguishedName.RawData.Length;
-				cryptBlobNameAsn.pbData = new IntPtr((void*)ptr);
-				safeCertContextHandle = CAPIUnsafe.CertCreateSelfSignCertificate(invalidHandle, new IntPtr((void*)(&cryptBlobNameAsn)), 0u, safeLocalAllocHandle.DangerousGetHandle(), safeLocalAllocHandle2.DangerousGetHandle(), IntPtr.Zero, intPtr2, intPtr);
+				cryptBlobNameAsn.pbData = new IntPtr(ptr);
+				safeCertContextHandle = CAPIUnsafe.CertCreateSelfSignCertificate(invalidHandle, new IntPtr(&cryptBlobNameAsn), 0u, safeLocalAllocHandle.DangerousGetHandle(), safeLocalAllocHandle2.DangerousGetHandle(), IntPtr.Zero, intPtr2, intPtr);
 			}
 			// The unmanaged copies are freed whether or not the call succeeded. The result is
 			// checked only afterwards.

@@ -26,7 +26,7 @@ namespace ObroVik.Projects.Common
 
 			private DTEWindow(EnvDTE.DTE dte)
 			{
-				this.handle = new IntPtr((int)dte.MainWindow.HWnd);
+				this.handle = dte.MainWindow.HWnd;
 			}
 
 			public IntPtr Handle
@@ -221,13 +221,13 @@ namespace ObroVik.Projects.Common
 		{
 			EnvDTE.Command com = null;
 			EnvDTE.Configuration config = null;
-			EnvDTE.SolutionBuild build = ((EnvDTE._Solution)this.project.DTE.Solution).SolutionBuild;
+			EnvDTE.SolutionBuild build = this.project.DTE.Solution.SolutionBuild;
 			//
 			config = project.ConfigurationManager.Item(build.ActiveConfiguration.Name, project.ConfigurationManager.ActiveConfiguration.PlatformName);
 			config.Properties.Item("RegisterForComInterop").Value = register;
 			this.project.Save(project.FullName);
 			//
-			try {com = (EnvDTE.Command)((EnvDTE._DTE)this.project.DTE).Commands.Item("Build.RebuildSelection", -1);} catch {build.BuildProject(build.ActiveConfiguration.Name, this.project.UniqueName, false);}
+			try {com = ((EnvDTE._DTE)this.project.DTE).Commands.Item("Build.RebuildSelection", -1);} catch {build.BuildProject(build.ActiveConfiguration.Name, this.project.UniqueName, false);}
 			//
 			if (com != null)
 			{
@@ -243,7 +243,7 @@ namespace ObroVik.Projects.Common
 			EnvDTE.Command com = null;
 			EnvDTE.Configuration config = null;
 
-			EnvDTE.SolutionBuild build = ((EnvDTE._Solution)this.project.DTE.Solution).SolutionBuild;
+			EnvDTE.SolutionBuild build = this.project.DTE.Solution.SolutionBuild;
 			config = project.ConfigurationManager.Item(build.ActiveConfiguration.Name, project.ConfigurationManager.ActiveConfiguration.PlatformName);
 			EnvDTE.Properties propsCfg = config.Properties;
 			// When the configuration exposes no properties the register state is instead kept as a
@@ -287,7 +287,7 @@ namespace ObroVik.Projects.Common
 
 			Registrator.SaveSolution(this.project);
 			//
-			try {com = (EnvDTE.Command)((EnvDTE._DTE)this.project.DTE).Commands.Item("Build.RebuildSelection", -1);} catch {build.BuildProject(build.ActiveConfiguration.Name, this.project.UniqueName, false);}
+			try {com = ((EnvDTE._DTE)this.project.DTE).Commands.Item("Build.RebuildSelection", -1);} catch {build.BuildProject(build.ActiveConfiguration.Name, this.project.UniqueName, false);}
 			//
 			if (com != null)
 			{
@@ -496,7 +496,7 @@ namespace ObroVik.Projects.Common
 			EnvDTE.Command cmd = null;
 			try
 			{
-				cmd = (EnvDTE.Command)project.DTE.Commands.Item("File.SaveAll", -1);
+				cmd = project.DTE.Commands.Item("File.SaveAll", -1);
 			}
 			catch {}
 			//
@@ -930,7 +930,7 @@ namespace ObroVik.Projects.Common
 			{
 				// Zero failed projects means the last build succeeded; otherwise nothing is
 				// registered.
-				if(((EnvDTE._Solution)project.DTE.Solution).SolutionBuild.LastBuildInfo == 0)
+				if(project.DTE.Solution.SolutionBuild.LastBuildInfo == 0)
 				{
 					if (this.runtimePrjType != OBDELIXRuntimeType.VSTOCompatible)
 					{
@@ -950,7 +950,7 @@ namespace ObroVik.Projects.Common
 							try
 							{
 								//
-								string configurationName = ((EnvDTE._Solution)this.project.DTE.Solution).SolutionBuild.ActiveConfiguration.Name;
+								string configurationName = this.project.DTE.Solution.SolutionBuild.ActiveConfiguration.Name;
 								string outputFileName = Path.GetFileNameWithoutExtension(primaryOutput);
 								current = AppDomain.CurrentDomain;
 								current.AssemblyResolve += new ResolveEventHandler(AssemblyResolveEventHandler);
