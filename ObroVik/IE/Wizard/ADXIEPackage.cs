@@ -363,7 +363,7 @@ namespace ObroVik.IE.Wizard
         {
             try
             {
-                Command cmd = dte.Commands.Item(OBDELIXConstants.guidProjectSubtypeCmdSet_s, 1792);
+                Command cmd = dte.Commands.Item(OBDELIXConstants.guidProjectSubtypeCmdSet_s, OBDELIXConstants.cmdidRegisterCTXCommand);
                 return cmd.IsAvailable;
             }
             catch
