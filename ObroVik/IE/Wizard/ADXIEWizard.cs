@@ -181,7 +181,7 @@ namespace ObroVik.IE.Wizard
 					projectItems = (EnvDTE.ProjectItems)contextParams[2];
 					string _newItemLocation = (string)contextParams[3];
 
-					string _newItemName = (string)contextParams[5];
+					string _productInstallDirectory = (string)contextParams[5];
 
 					bool _runSilent = false;
 					if (contextParams.Length > 6)
@@ -217,23 +217,23 @@ namespace ObroVik.IE.Wizard
 					{
 						case "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" ://CSharp
 							retval = AddItemToCSharpProject(_projectName, projectItems, 
-								_newItemLocation, _itemName, _newItemName, _runSilent, customParams, sdkRoot);
+								_newItemLocation, _itemName, _productInstallDirectory, _runSilent, customParams, sdkRoot);
 							break;
 						case "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}" ://VB
 							retval = AddItemToVBProject(_projectName, projectItems, 
-								_newItemLocation, _itemName, _newItemName, _runSilent, customParams, sdkRoot);
+								_newItemLocation, _itemName, _productInstallDirectory, _runSilent, customParams, sdkRoot);
 							break;
 						case "{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}" ://CPP
 							retval = AddItemToCppProject(_projectName, projectItems, 
-								_newItemLocation, _itemName, _newItemName, customParams, sdkRoot);
+								_newItemLocation, _itemName, _productInstallDirectory, customParams, sdkRoot);
 							break;
 						case "{E6FDF86B-F3D1-11D4-8576-0002A516ECE8}" ://JSharp
 							retval = AddItemToJSharpProject(_projectName, projectItems, 
-								_newItemLocation, _itemName, _newItemName, _runSilent, customParams, sdkRoot);
+								_newItemLocation, _itemName, _productInstallDirectory, _runSilent, customParams, sdkRoot);
 							break;
 						case "{656346D9-4656-40DA-A068-22D5425D4639}" ://Oxygene
 							retval = AddItemToChromeProject(_projectName, projectItems, 
-								_newItemLocation, _itemName, _newItemName, _runSilent, customParams, sdkRoot);
+								_newItemLocation, _itemName, _productInstallDirectory, _runSilent, customParams, sdkRoot);
 							break;
 						default:
 							throw new Exception("Unsupported project type.");
@@ -480,7 +480,7 @@ namespace ObroVik.IE.Wizard
 			string _OBDELIXPath = Common.Utilities.GetOBDELIXProductBinDirectory();
 			// Strong naming is attempted only when sn.exe exists under the SDK root. When it does
 			// not, the interops are built unsigned and no key is made.
-			bool _exStrPacer = File.Exists(Path.Combine(sdkRoot, @"Bin\sn.exe"));
+			bool _snExists = File.Exists(Path.Combine(sdkRoot, @"Bin\sn.exe"));
 
 			try
 			{
@@ -498,7 +498,7 @@ namespace ObroVik.IE.Wizard
 				{
 					// The temporary key is created at most once: after the first branch _keyFile
 					// is no longer empty, so the MSHTML branch reuses it.
-					if (_exStrPacer && string.IsNullOrEmpty(_keyFile))
+					if (_snExists && string.IsNullOrEmpty(_keyFile))
 					{
 						_createNewKey = true;
 						_keyFile = Path.Combine(_interopPath, "pia.snk");
@@ -510,7 +510,7 @@ namespace ObroVik.IE.Wizard
 						new string[] {"{EAB22AC0-30C1-11CF-A7EB-0000C05BAE0B}"},
 						new string[] {"Interop.SHDocVw"},
 						new string[] {"Interop.SHDocVw.dll"},
-						_keyFile, _exStrPacer);
+						_keyFile, _snExists);
 
 					// CreateInterops may return an empty list, e.g. when tlbimp fails. In that
 					// case no reference is added and no error is raised here.
@@ -528,7 +528,7 @@ namespace ObroVik.IE.Wizard
 					_fileName = Path.Combine(_interopPath, "Interop.MSHTML.dll");
 				if (!File.Exists(_fileName))
 				{
-					if (_exStrPacer && string.IsNullOrEmpty(_keyFile))
+					if (_snExists && string.IsNullOrEmpty(_keyFile))
 					{
 						_createNewKey = true;
 						_keyFile = Path.Combine(_interopPath, "pia.snk");
@@ -540,7 +540,7 @@ namespace ObroVik.IE.Wizard
 						new string[] {"{3050F1C5-98B5-11CF-BB82-00AA00BDCE0B}"},
 						new string[] {"Interop.MSHTML"},
 						new string[] {"Interop.MSHTML.dll"},
-						_keyFile, _exStrPacer);
+						_keyFile, _snExists);
 					
 					if (_interops.Count > 0)
 						project = AddReference(project, (string)_interops[0], false, false);
@@ -743,9 +743,9 @@ namespace ObroVik.IE.Wizard
 			object projAsObject = null;
 			object refAsObject = null;
 
-			bool _exists = false;
-			bool _exists2 = false;
-			bool _exists3 = false;
+			bool _ieExists = false;
+			bool _mshtmlExists = false;
+			bool _shdocvwExists = false;
 
 			try 
 			{
@@ -786,15 +786,15 @@ namespace ObroVik.IE.Wizard
 							// order, so one reference counts toward at most one of the three
 							// flags.
 							if (Common.Utilities.IndexOfOBDELIXString(refName, "ObroVik.IE") != -1)
-								_exists = true;
+								_ieExists = true;
 							else if (Common.Utilities.IndexOfOBDELIXString(refName, "MSHTML") != -1)
-								_exists2 = true;
+								_mshtmlExists = true;
 							else if (Common.Utilities.IndexOfOBDELIXString(refName, "SHDocVw") != -1)
-								_exists3 = true;
+								_shdocvwExists = true;
 						}
 					}
 
-					if (!_exists)
+					if (!_ieExists)
 					{
 						string sPath = System.IO.Path.Combine(Common.Utilities.GetOBDELIXProductBinDirectory(), "ObroVik.IE.dll");
 						object refItem = refAsObject.GetType().InvokeMember("Add", 
@@ -810,7 +810,7 @@ namespace ObroVik.IE.Wizard
 								null, refItem, new object[] {false});
 						}
 					}
-					if (!_exists2)
+					if (!_mshtmlExists)
 					{
 						string sPath = Path.GetFullPath(
 							Path.Combine(Common.Utilities.GetOBDELIXProductBinDirectory(), @"..\Interop Assemblies"));
@@ -819,7 +819,7 @@ namespace ObroVik.IE.Wizard
 							BindingFlags.InvokeMethod, null,
 							refAsObject, new object[] {sPath});
 					}
-					if (!_exists3)
+					if (!_shdocvwExists)
 					{
 						string sPath = Path.GetFullPath(
 							Path.Combine(Common.Utilities.GetOBDELIXProductBinDirectory(), @"..\Interop Assemblies"));
@@ -845,18 +845,18 @@ namespace ObroVik.IE.Wizard
 					string refFileName = Path.GetFileNameWithoutExtension(referenceFile);
 					if (Common.Utilities.IndexOfOBDELIXString(refFileName, "ObroVik.IE") != -1)
 					{
-						_exists = true;
+						_ieExists = true;
 					} 
 					else if (Common.Utilities.IndexOfOBDELIXString(refFileName, "MSHTML") != -1)
 					{
-						_exists2 = true;
+						_mshtmlExists = true;
 					} 
 					else if (Common.Utilities.IndexOfOBDELIXString(refFileName, "SHDocVw") != -1)
 					{
-						_exists3 = true;
+						_shdocvwExists = true;
 					}
 				}
-				if (_exists && _exists2 && _exists3)
+				if (_ieExists && _mshtmlExists && _shdocvwExists)
 					return true;
 
 				MessageBox.Show("need to add ObroVik.IE.dll Interop.MSHTML.dll Interop.SHDocVw.dll");
@@ -1595,11 +1595,11 @@ namespace ObroVik.IE.Wizard
 			string vsInstallDiretory, bool exclusiveProject, string newSolutionName, bool runSilent,
 			Object[] customParams, string assembliesFolder, string sdkRoot)
 		{
-			OBDELIXProjectLang prjType2 = OBDELIXProjectLang.CSharp;
+			OBDELIXProjectLang prjLang = OBDELIXProjectLang.CSharp;
 			string snkFileName = string.Empty;
 			string templateData = string.Empty;
 
-			bool _exStrPacer = false;
+			bool _snExists = false;
 			bool _chromeExists = false;
 			bool _neutralInterops = false;
 
@@ -1608,7 +1608,7 @@ namespace ObroVik.IE.Wizard
 
 			string _OBDELIXPath = Common.Utilities.GetOBDELIXProductBinDirectory();
 			DialogResult _diagRslt = DialogResult.Cancel;
-			_exStrPacer = File.Exists(Path.Combine(sdkRoot, @"Bin\sn.exe"));
+			_snExists = File.Exists(Path.Combine(sdkRoot, @"Bin\sn.exe"));
 			_chromeExists = IsChromeInstalled(vsVersion);
 
 			OBDELIXWizUI wizUI = new OBDELIXWizUI(vsVersion);
@@ -1629,8 +1629,8 @@ namespace ObroVik.IE.Wizard
 			}
 			wizUI.Chrome.Enabled = _chromeExists;
 			wizUI.NeutralInterops.Checked =  true;
-			wizUI.NeutralInterops.Enabled = _exStrPacer;
-			wizUI.CurrentInterops.Enabled = _exStrPacer;
+			wizUI.NeutralInterops.Enabled = _snExists;
+			wizUI.CurrentInterops.Enabled = _snExists;
 			
 			if (wizard_UI)
 			{
@@ -1690,8 +1690,8 @@ namespace ObroVik.IE.Wizard
 			ArrayList interopFiles = null;
 			string _path = string.Empty;
 
-            EnvDTE.Project prjAsObject = null;
-            EnvDTE.Solution slnAsObject = application.Solution;
+            EnvDTE.Project project = null;
+            EnvDTE.Solution solution = application.Solution;
 
 			bool _exclusiveSLN = !string.IsNullOrEmpty(newSolutionName);
 			try 
@@ -1699,8 +1699,8 @@ namespace ObroVik.IE.Wizard
 				// creating solution
 				if (!_exclusiveSLN)
 				{	
-					if (slnAsObject.FullName != string.Empty)
-						newSolutionName = Path.GetFileNameWithoutExtension(slnAsObject.FullName);
+					if (solution.FullName != string.Empty)
+						newSolutionName = Path.GetFileNameWithoutExtension(solution.FullName);
 					else 
 						newSolutionName = newProjectName;
 				}
@@ -1720,7 +1720,7 @@ namespace ObroVik.IE.Wizard
 				if (!Directory.Exists(newProjectLocation))
 					Directory.CreateDirectory(newProjectLocation);
 				// With no open solution, the project always goes into a new solution of its own.
-				if (!exclusiveProject && string.IsNullOrEmpty(slnAsObject.FullName))
+				if (!exclusiveProject && string.IsNullOrEmpty(solution.FullName))
 					exclusiveProject = true;
 				if (exclusiveProject)
 				{
@@ -1729,18 +1729,18 @@ namespace ObroVik.IE.Wizard
 						// A solution name from the IDE means the solution file goes one level
 						// above the project folder; otherwise it sits inside the project folder.
 						string slnPath = Path.GetFullPath(Path.Combine(newProjectLocation, @"..\"));
-						slnAsObject.Create(slnPath, newSolutionName);
-						slnAsObject.SaveAs(Path.Combine(slnPath, newSolutionName + ".sln"));
+						solution.Create(slnPath, newSolutionName);
+						solution.SaveAs(Path.Combine(slnPath, newSolutionName + ".sln"));
 					}
 					else 
 					{
-						slnAsObject.Create(newProjectLocation, newSolutionName);
-						slnAsObject.SaveAs(Path.Combine(newProjectLocation, newSolutionName + ".sln"));
+						solution.Create(newProjectLocation, newSolutionName);
+						solution.SaveAs(Path.Combine(newProjectLocation, newSolutionName + ".sln"));
 					}
 				}
 
 				// modify snk
-				_path = slnAsObject.FileName;
+				_path = solution.FileName;
                 if (string.IsNullOrEmpty(snkFileName))
                     snkFileName = newProjectName + ".snk";
 
@@ -1772,7 +1772,7 @@ namespace ObroVik.IE.Wizard
 				}
 				// A new key is made only when sn.exe exists. Without it, snkFileName may name a
 				// file that does not exist.
-				if (_exStrPacer && !File.Exists(snkFileName))
+				if (_snExists && !File.Exists(snkFileName))
 					Common.Utilities.CreateSNKFile(Path.Combine(sdkRoot, @"Bin\sn.exe"), snkFileName);
 
 				interopFiles = Common.Utilities.CreateInterops(newProjectLocation, _OBDELIXPath,
@@ -1781,7 +1781,7 @@ namespace ObroVik.IE.Wizard
 					new string[] {"Interop.SHDocVw", "mshtml"},
 					_neutralInterops?new string[] {"Interop.SHDocVw.dll", "Microsoft.mshtml.dll"}:
 					new string[] {"Interop.SHDocVw.dll", "Interop.MSHTML.dll"},
-					snkFileName, _exStrPacer);
+					snkFileName, _snExists);
 			} 
 			catch (Exception x) 
 			{
@@ -1794,7 +1794,7 @@ namespace ObroVik.IE.Wizard
 				case DialogResult.OK:
 					if (wizUI.CSharp.Checked)
 					{
-						prjType2 = OBDELIXProjectLang.CSharp;
+						prjLang = OBDELIXProjectLang.CSharp;
 
 						// creating csproj (c#)
 						string _projectFileName = Path.Combine(newProjectLocation, newProjectName + ".csproj");
@@ -1802,29 +1802,29 @@ namespace ObroVik.IE.Wizard
 						{
 							case OBDELIXNewProjectType.IEModule:
 								templateData = NewProjectTemplates.MyIEAddon_cs;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEModule_cs;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEModule.cs"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEBar:
 								templateData = NewProjectTemplates.MyIEBar_cs;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEBarModule_cs;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEBarModule.cs"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEToolBand:
 								templateData = NewProjectTemplates.MyIEToolbar_cs;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEToolBarModule_cs;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEToolbarModule.cs"), templateData);
 								break;
 						}
@@ -1847,7 +1847,7 @@ namespace ObroVik.IE.Wizard
 						if (!Directory.Exists(Path.Combine(newProjectLocation, "Properties"))) 
 							Directory.CreateDirectory(Path.Combine(newProjectLocation, "Properties"));
 						templateData = NewProjectTemplates.AssemblyInfo_cs;
-						ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+						ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, @"Properties\AssemblyInfo.cs"), templateData);
 
 						// creating Loader folder
@@ -1861,12 +1861,12 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
-						SaveSolutionSafely(slnAsObject, _path);
+						project = solution.AddFromFile(_projectFileName, exclusiveProject);
+						SaveSolutionSafely(solution, _path);
 					}
 					else if (wizUI.VB.Checked)
 					{
-						prjType2  = OBDELIXProjectLang.VB;
+						prjLang  = OBDELIXProjectLang.VB;
 
 						// creating vbproj (vb)
 						string _projectFileName = Path.Combine(newProjectLocation, newProjectName + ".vbproj");
@@ -1874,29 +1874,29 @@ namespace ObroVik.IE.Wizard
 						{
 							case OBDELIXNewProjectType.IEModule:
 								templateData = NewProjectTemplates.MyIEAddon_vb;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEModule_vb;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEModule.vb"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEBar:
 								templateData = NewProjectTemplates.MyIEBar_vb;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEBarModule_vb;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEBarModule.vb"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEToolBand:
 								templateData = NewProjectTemplates.MyIEToolbar_vb;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEToolBarModule_vb;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEToolbarModule.vb"), templateData);
 								break;
 						}
@@ -1919,7 +1919,7 @@ namespace ObroVik.IE.Wizard
 						if (!Directory.Exists(Path.Combine(newProjectLocation, "My Project"))) 
 							Directory.CreateDirectory(Path.Combine(newProjectLocation, "My Project"));
 						templateData = NewProjectTemplates.AssemblyInfo_vb;
-						ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+						ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, @"My Project\AssemblyInfo.vb"), templateData);
 
 						dataFile = NewProjectTemplates.Application;
@@ -1938,12 +1938,12 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
-						SaveSolutionSafely(slnAsObject, _path);
+						project = solution.AddFromFile(_projectFileName, exclusiveProject);
+						SaveSolutionSafely(solution, _path);
 					}
 					else if (wizUI.CPP.Checked)
 					{						
-						prjType2  = OBDELIXProjectLang.CPP;
+						prjLang  = OBDELIXProjectLang.CPP;
 
 						// creating vcproj (cpp)
 						string _projectFileName;
@@ -1972,14 +1972,14 @@ namespace ObroVik.IE.Wizard
 								{
 									templateData = NewProjectTemplates.MyIEAddon_vc;
 								}
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEModule_vc;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEModule.cpp"), templateData);
 								templateData = NewProjectTemplates.IEModule_h_vc;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEModule.h"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEBar:
@@ -1994,14 +1994,14 @@ namespace ObroVik.IE.Wizard
 								{
 									templateData = NewProjectTemplates.MyIEBar_vc;
 								}
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEBarModule_vc;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEBarModule.cpp"), templateData);
 								templateData = NewProjectTemplates.IEBarModule_h_vc;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEBarModule.h"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEToolBand:
@@ -2016,14 +2016,14 @@ namespace ObroVik.IE.Wizard
 								{
 									templateData = NewProjectTemplates.MyIEToolbar_vc;
 								}
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEToolbarModule_vc;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEToolbarModule.cpp"), templateData);
 								templateData = NewProjectTemplates.IEToolbarModule_h_vc;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEToolbarModule.h"), templateData);
 								break;
 						}
@@ -2044,11 +2044,11 @@ namespace ObroVik.IE.Wizard
 
 						// creating files
 						templateData = NewProjectTemplates.AssemblyInfo_vc;
-						ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+						ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "AssemblyInfo.cpp"), templateData);
 
 						templateData = NewProjectTemplates.Stdafx_vc;
-						ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+						ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "Stdafx.cpp"), templateData);
 						templateData = NewProjectTemplates.Stdafx_h_vc;
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "Stdafx.h"), templateData);
@@ -2062,7 +2062,7 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
+						project = solution.AddFromFile(_projectFileName, exclusiveProject);
 						// For VS 10.0 a C++ project in a new solution is saved, closed and
 						// reopened, and then the first project of that solution becomes the
 						// working project.
@@ -2070,20 +2070,20 @@ namespace ObroVik.IE.Wizard
 						{
 							if (exclusiveProject)
 							{
-								SaveSolutionSafely(slnAsObject, _path);
-								slnAsObject.Close(false);
-								slnAsObject.Open(_path);
-								prjAsObject = slnAsObject.Projects.Item(1);
+								SaveSolutionSafely(solution, _path);
+								solution.Close(false);
+								solution.Open(_path);
+								project = solution.Projects.Item(1);
 							}
 						} 
 						else 
 						{
-							SaveSolutionSafely(slnAsObject, _path);
+							SaveSolutionSafely(solution, _path);
 						}
 					}
 					else if (wizUI.JSharp.Checked)
 					{
-						prjType2 = OBDELIXProjectLang.JSharp;
+						prjLang = OBDELIXProjectLang.JSharp;
 
 						// creating vjsproj (j#)
 						string _projectFileName = Path.Combine(newProjectLocation, newProjectName + ".vjsproj");
@@ -2091,29 +2091,29 @@ namespace ObroVik.IE.Wizard
 						{
 							case OBDELIXNewProjectType.IEModule:
 								templateData = NewProjectTemplates.MyIEAddon_js;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEModule_js;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEModule.jsl"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEBar:
 								templateData = NewProjectTemplates.MyIEBar_js;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEBarModule_js;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEBarModule.jsl"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEToolBand:
 								templateData = NewProjectTemplates.MyIEToolbar_js;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEToolBarModule_js;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEToolbarModule.jsl"), templateData);
 								break;
 						}
@@ -2136,7 +2136,7 @@ namespace ObroVik.IE.Wizard
 						if (!Directory.Exists(Path.Combine(newProjectLocation, "Properties"))) 
 							Directory.CreateDirectory(Path.Combine(newProjectLocation, "Properties"));
 						templateData = NewProjectTemplates.AssemblyInfo_js;
-						ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+						ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, @"Properties\AssemblyInfo.jsl"), templateData);
 
 						// creating Loader folder
@@ -2148,12 +2148,12 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
-						SaveSolutionSafely(slnAsObject, _path);
+						project = solution.AddFromFile(_projectFileName, exclusiveProject);
+						SaveSolutionSafely(solution, _path);
 					}
 					else if (wizUI.Chrome.Checked)
 					{						
-						prjType2 = OBDELIXProjectLang.Chrome;
+						prjLang = OBDELIXProjectLang.Chrome;
 
 						// creating oxygene project
 						string _projectFileName = Path.Combine(newProjectLocation, newProjectName + ".oxygene");
@@ -2161,29 +2161,29 @@ namespace ObroVik.IE.Wizard
 						{
 							case OBDELIXNewProjectType.IEModule:
 								templateData = NewProjectTemplates.MyIEAddon_pas;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEModule_pas;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEModule.pas"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEBar:
 								templateData = NewProjectTemplates.MyIEBar_pas;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEBarModule_pas;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEBarModule.pas"), templateData);
 								break;
 							case OBDELIXNewProjectType.IEToolBand:
 								templateData = NewProjectTemplates.MyIEToolbar_pas;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(_projectFileName, templateData);
 
 								templateData = NewProjectTemplates.IEToolbarModule_pas;
-								ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+								ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 								Common.Utilities.SaveItem(Path.Combine(newProjectLocation, "IEToolbarModule.pas"), templateData);
 								break;
 						}
@@ -2207,7 +2207,7 @@ namespace ObroVik.IE.Wizard
 							Directory.CreateDirectory(Path.Combine(newProjectLocation, "Properties"));
 
 						templateData = NewProjectTemplates.AssemblyInfo_pas;
-						ProcessTemplate(prjType2, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
+						ProcessTemplate(prjLang, runtimeVersion, vsVersion, snkFileName, interopFiles, ref templateData);
 						Common.Utilities.SaveItem(Path.Combine(newProjectLocation, @"Properties\AssemblyInfo.pas"), templateData);
 
 						templateData = NewProjectTemplates.Resources;
@@ -2224,14 +2224,14 @@ namespace ObroVik.IE.Wizard
 						CreateLoaderManifest(_loaderDir, newProjectName, prjType);
 
 						//open project
-						prjAsObject = slnAsObject.AddFromFile(_projectFileName, exclusiveProject);
-						SaveSolutionSafely(slnAsObject, _path);
+						project = solution.AddFromFile(_projectFileName, exclusiveProject);
+						SaveSolutionSafely(solution, _path);
 					}
 					EnvDTE.Window windowObject = application.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer);
 					windowObject.Visible = true;
 					windowObject.Activate();
 
-					if (prjAsObject != null)
+					if (project != null)
 					{
 						string openFileName = string.Empty;
 						EnvDTE.ProjectItem _mainItem = null;
@@ -2253,9 +2253,9 @@ namespace ObroVik.IE.Wizard
 						// C++ sources sit under filter folders, so the header is searched one
 						// level down. Other languages match the module file by name without
 						// extension at the top level.
-						for (int t=1; t<=prjAsObject.ProjectItems.Count;t++)
+						for (int t=1; t<=project.ProjectItems.Count;t++)
 						{
-							_mainItem = prjAsObject.ProjectItems.Item(t);
+							_mainItem = project.ProjectItems.Item(t);
 							_mainItems = _mainItem.ProjectItems;
 							if (_mainItems != null && _mainItems.Count > 0) 
 							{
@@ -2264,19 +2264,19 @@ namespace ObroVik.IE.Wizard
 									if (Common.Utilities.CompareOBDELIXStrings(_mainItems.Item(l).Name, openFileName + ".h")) 
 									{
 										_mainItem = _mainItems.Item(l);
-										EnvDTE.Window f = _mainItem.Open(EnvDTE.Constants.vsViewKindCode);
-										f.Activate();
+										EnvDTE.Window codeWindow = _mainItem.Open(EnvDTE.Constants.vsViewKindCode);
+										codeWindow.Activate();
 										break;
 									}
 								}
 							} 
 							else 
 							{
-								if (Common.Utilities.CompareOBDELIXStrings(Path.GetFileNameWithoutExtension(prjAsObject.ProjectItems.Item(t).Name), openFileName))
+								if (Common.Utilities.CompareOBDELIXStrings(Path.GetFileNameWithoutExtension(project.ProjectItems.Item(t).Name), openFileName))
 								{
-									_mainItem = prjAsObject.ProjectItems.Item(t);
-									EnvDTE.Window f = _mainItem.Open(EnvDTE.Constants.vsViewKindCode);
-									f.Activate();
+									_mainItem = project.ProjectItems.Item(t);
+									EnvDTE.Window codeWindow = _mainItem.Open(EnvDTE.Constants.vsViewKindCode);
+									codeWindow.Activate();
 									break;
 								}
 							}
