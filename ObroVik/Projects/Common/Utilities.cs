@@ -810,9 +810,9 @@ namespace ObroVik.Projects.Common{
 												 string[] interopNamespaces,
 												 string[] interopList,
 												 string snkFile, 
-												 bool sigh){
+												 bool sign){
 			// Collects the full paths of every interop copied or generated, in the order produced.
-			ArrayList void_names = new ArrayList();
+			ArrayList interopFiles = new ArrayList();
 
 			string destNewDir = Path.Combine(newProjectLocation, "Interops");
 			if(!Directory.Exists(destNewDir))
@@ -823,12 +823,12 @@ namespace ObroVik.Projects.Common{
 			// In version-neutral mode prebuilt interops are copied from "Interop Assemblies"
 			// beside the bin folder; missing files are skipped without error.
 			if (versionNeutral){
-				string srcDir2 = Path.GetFullPath(Path.Combine(obdelixBinDir, @"..\Interop Assemblies"));
+				string srcDir = Path.GetFullPath(Path.Combine(obdelixBinDir, @"..\Interop Assemblies"));
 				for(j = 0; j < interopList.Length; j++){
-					srcfile = Path.Combine(srcDir2, interopList[j]);
+					srcfile = Path.Combine(srcDir, interopList[j]);
 					if(File.Exists(srcfile)){
 						File.Copy(srcfile, Path.Combine(destNewDir, interopList[j]), true);
-						void_names.Add(Path.Combine(destNewDir, interopList[j]));
+						interopFiles.Add(Path.Combine(destNewDir, interopList[j]));
 					}
 				}
 			}
@@ -849,12 +849,12 @@ namespace ObroVik.Projects.Common{
 							if(!File.Exists(srcPIAFile))
 								throw new ApplicationException("The '" + pi.PiaFullName + "' PIA is registered in the system registry but it doesn't exist in the GAC folder.");
 							File.Copy(srcPIAFile, dstPIAFile, true);
-							void_names.Add(dstPIAFile);
+							interopFiles.Add(dstPIAFile);
 						}
 						else{
 							// When signing is requested but the key file is absent, this interop
 							// is skipped rather than built unsigned.
-							if(sigh && !File.Exists(snkFile))
+							if(sign && !File.Exists(snkFile))
 								continue;
 
 							// interopList, interopNamespaces and interopIDs are indexed together,
@@ -869,7 +869,7 @@ namespace ObroVik.Projects.Common{
 							try{
 								process = new Process();
 								process.StartInfo.FileName = importerPath;
-								if(sigh){
+								if(sign){
 									process.StartInfo.Arguments = "/nologo /silent \"" + pi.TlbFullPath + 
 																  "\" /keyfile:\"" + snkFile  + 
 																  "\" /out:\"" + destInteropFile + 
@@ -893,7 +893,7 @@ namespace ObroVik.Projects.Common{
 								// Check ExitCode for success
 								if(process.ExitCode != 0)
 									throw new Win32Exception(process.ExitCode);
-								void_names.Add(destInteropFile);
+								interopFiles.Add(destInteropFile);
 							}
 							finally{
 								if(process != null){
@@ -906,7 +906,7 @@ namespace ObroVik.Projects.Common{
 				}
 			}
 
-			return void_names;
+			return interopFiles;
 		}
 
 		public static string ExtractPublicKeyToken(string fileName){
@@ -921,14 +921,14 @@ namespace ObroVik.Projects.Common{
 					int cbStrongNameToken = 0;
 					try{
 						// Attempt to read the file with StrongNameKeyPair
-						StrongNameKeyPair dd = new StrongNameKeyPair(input);
+						StrongNameKeyPair keyPair = new StrongNameKeyPair(input);
 						// The public key is copied to unmanaged memory because the native call
 						// takes a pointer and a length.
-						pbpublicKey = Marshal.AllocHGlobal(dd.PublicKey.Length);
-						Marshal.Copy(dd.PublicKey, 0, pbpublicKey, dd.PublicKey.Length);
+						pbpublicKey = Marshal.AllocHGlobal(keyPair.PublicKey.Length);
+						Marshal.Copy(keyPair.PublicKey, 0, pbpublicKey, keyPair.PublicKey.Length);
 						// Because SetLastError is false on the import, GetLastWin32Error does not
 						// reliably hold the error from this call.
-						if (!StrongNameTokenFromPublicKey(pbpublicKey,dd.PublicKey.Length, ref pbStrongNameToken, ref cbStrongNameToken))
+						if (!StrongNameTokenFromPublicKey(pbpublicKey,keyPair.PublicKey.Length, ref pbStrongNameToken, ref cbStrongNameToken))
 							throw new ApplicationException("Public key token extracting error (ErrorCode: " + Marshal.GetLastWin32Error() + ").");
 
 						byte[] strongNameToken = new byte[cbStrongNameToken];
@@ -1123,8 +1123,7 @@ namespace ObroVik.Projects.Common{
 			try{
 				using(OBDELIXRegistry main = OBDELIXRegistry.LocalMachine.OpenKey(@"Software\Microsoft\VisualStudio\" + vsVersion + @"\Projects\{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}", false)){
 					if(main.CurrentKey != null){
-						string value = (string)main.CurrentKey.GetValue("ItemTemplatesDir", "");
-						return value;
+						return (string)main.CurrentKey.GetValue("ItemTemplatesDir", "");
 					}
 				}
 			}
@@ -1136,8 +1135,7 @@ namespace ObroVik.Projects.Common{
 			try{
 				using(OBDELIXRegistry main = OBDELIXRegistry.LocalMachine.OpenKey(@"Software\Microsoft\VisualStudio\" + vsVersion + @"\Projects\{E6FDF86B-F3D1-11D4-8576-0002A516ECE8}", false)){
 					if(main.CurrentKey != null){
-						string value = (string)main.CurrentKey.GetValue("ItemTemplatesDir", "");
-						return value;
+						return (string)main.CurrentKey.GetValue("ItemTemplatesDir", "");
 					}
 				}
 			}
@@ -1149,8 +1147,7 @@ namespace ObroVik.Projects.Common{
 			try{
 				using(OBDELIXRegistry main = OBDELIXRegistry.LocalMachine.OpenKey(@"Software\Microsoft\VisualStudio\" + vsVersion + @"\Projects\{656346D9-4656-40DA-A068-22D5425D4639}", false)){
 					if(main.CurrentKey != null){
-						string value = (string)main.CurrentKey.GetValue("ItemTemplatesDir", "");
-						return value;
+						return (string)main.CurrentKey.GetValue("ItemTemplatesDir", "");
 					}
 				}
 			}
@@ -1228,8 +1225,8 @@ namespace ObroVik.Projects.Common{
 		/// loaded assembly has no CodeBase location.
 		/// </summary>
 		internal static Assembly LoadFrom(string assemblyfile){
-			byte[] asSecond = LoadFile(assemblyfile);
-			return Assembly.Load(asSecond);
+			byte[] assemblyBytes = LoadFile(assemblyfile);
+			return Assembly.Load(assemblyBytes);
 		}
 
 		internal static string GetOBDELIXProductBinDirectory(){
@@ -1338,8 +1335,6 @@ namespace ObroVik.Projects.Common{
 			
 			string typeLibName;
 			string wrapperDisplayName;
-			string interopfile = string.Empty;
-			string wrapperPrefix = string.Empty;
 
 			ArrayList versions = new ArrayList();
 			try{
@@ -1360,11 +1355,11 @@ namespace ObroVik.Projects.Common{
 									if(typeLibName != string.Empty){
 										if(File.Exists(typeLibName)){
 
-											using(OBDELIXRegistry dispKey1 = OBDELIXRegistry.OpenSubKey(libKey, versionNums[i], false)){
-												if(dispKey1.CurrentKey != null){
+											using(OBDELIXRegistry dispKey = OBDELIXRegistry.OpenSubKey(libKey, versionNums[i], false)){
+												if(dispKey.CurrentKey != null){
 
 													// We read the typelib dispay name.
-													wrapperDisplayName = (string)dispKey1.CurrentKey.GetValue(string.Empty, string.Empty);
+													wrapperDisplayName = (string)dispKey.CurrentKey.GetValue(string.Empty, string.Empty);
 													wrapperDisplayName = wrapperDisplayName.Replace("Microsoft Excel", string.Empty);
 													wrapperDisplayName = wrapperDisplayName.Replace("Object Library", string.Empty);
 													wrapperDisplayName = wrapperDisplayName.Trim();
