@@ -174,14 +174,14 @@ namespace ObroVik.IE.Wizard
 				pathTbx.Text = openFileDialog.FileName.Trim();
                 if (File.Exists(pathTbx.Text))
                 {
-                    IntPtr handle = IntPtr.Zero;
+                    IntPtr database = IntPtr.Zero;
                     MsiError result = MsiError.NoError;
-                    IntPtr view = IntPtr.Zero;
+                    IntPtr propertyView = IntPtr.Zero;
                     IntPtr fileView = IntPtr.Zero;
 					IntPtr record = IntPtr.Zero;
-					IntPtr database = IntPtr.Zero;
+					IntPtr controlView = IntPtr.Zero;
 					IntPtr summaryInformation = IntPtr.Zero;
-					IntPtr handleImage = IntPtr.Zero;
+					IntPtr componentView = IntPtr.Zero;
 
 					StringBuilder buffer = null;
 					string tmp = string.Empty;
@@ -193,14 +193,14 @@ namespace ObroVik.IE.Wizard
 						VariantType variantType = VariantType.Empty;
 						System.Runtime.InteropServices.ComTypes.FILETIME lastModifed = new System.Runtime.InteropServices.ComTypes.FILETIME();
 
-						result = MsiInterop.MsiOpenDatabase(pathTbx.Text, MsiDbPersistMode.ReadOnly, out handle);
+						result = MsiInterop.MsiOpenDatabase(pathTbx.Text, MsiDbPersistMode.ReadOnly, out database);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
 						// databasePath changes only after the database opened successfully.
 						databasePath = pathTbx.Text;
 
-						result = MsiInterop.MsiGetSummaryInformation(handle, null, 0, out summaryInformation);
+						result = MsiInterop.MsiGetSummaryInformation(database, null, 0, out summaryInformation);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
@@ -229,17 +229,17 @@ namespace ObroVik.IE.Wizard
 							throw new Win32Exception((int)result);
 						codepage = (ushort)valueInt;
 						
-						result = MsiInterop.MsiDatabaseOpenView(handle, "SELECT * FROM Property", out view);
+						result = MsiInterop.MsiDatabaseOpenView(database, "SELECT * FROM Property", out propertyView);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
-						result = MsiInterop.MsiViewExecute(view, IntPtr.Zero);
+						result = MsiInterop.MsiViewExecute(propertyView, IntPtr.Zero);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
 						try
 						{
-							while (MsiInterop.MsiViewFetch(view, ref record) == MsiError.NoError)
+							while (MsiInterop.MsiViewFetch(propertyView, ref record) == MsiError.NoError)
 							{
 								buffer.Length = 0;
 								recordLength = (uint)buffer.Capacity;
@@ -304,17 +304,17 @@ namespace ObroVik.IE.Wizard
 						// Finds the first push button whose column 2 starts with "Cancel" and has
 						// non-empty text. That text later becomes the bootstrapper's CancelButton
 						// resource.
-						result = MsiInterop.MsiDatabaseOpenView(handle, "SELECT * FROM Control WHERE Type='PushButton'", out database);
+						result = MsiInterop.MsiDatabaseOpenView(database, "SELECT * FROM Control WHERE Type='PushButton'", out controlView);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
-						result = MsiInterop.MsiViewExecute(database, IntPtr.Zero);
+						result = MsiInterop.MsiViewExecute(controlView, IntPtr.Zero);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
 						try
 						{
-							while (MsiInterop.MsiViewFetch(database, ref record) == MsiError.NoError)
+							while (MsiInterop.MsiViewFetch(controlView, ref record) == MsiError.NoError)
 							{
 								buffer.Length = 0;
 								recordLength = (uint)buffer.Capacity;
@@ -354,7 +354,7 @@ namespace ObroVik.IE.Wizard
 						}
 
 						string fileId = string.Empty;
-						result = MsiInterop.MsiDatabaseOpenView(handle, "SELECT * FROM File", out fileView);
+						result = MsiInterop.MsiDatabaseOpenView(database, "SELECT * FROM File", out fileView);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 
@@ -395,15 +395,15 @@ namespace ObroVik.IE.Wizard
 
 						// The Component row whose key equals fileId supplies componentId, which
 						// becomes the bootstrapper's ComponentId resource.
-						result = MsiInterop.MsiDatabaseOpenView(handle, "SELECT * FROM Component", out handleImage);
+						result = MsiInterop.MsiDatabaseOpenView(database, "SELECT * FROM Component", out componentView);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
-						result = MsiInterop.MsiViewExecute(handleImage, IntPtr.Zero);
+						result = MsiInterop.MsiViewExecute(componentView, IntPtr.Zero);
 						if (result != MsiError.NoError)
 							throw new Win32Exception((int)result);
 						try
 						{
-							while (MsiInterop.MsiViewFetch(handleImage, ref record) == MsiError.NoError)
+							while (MsiInterop.MsiViewFetch(componentView, ref record) == MsiError.NoError)
 							{
 								buffer.Length = 0;
 								recordLength = (uint)buffer.Capacity;
@@ -460,28 +460,28 @@ namespace ObroVik.IE.Wizard
                     {
 						// Each view is closed before its handle is released, and the database
 						// handle is released last.
-						if (handleImage != IntPtr.Zero) 
+						if (componentView != IntPtr.Zero) 
 						{
-							MsiInterop.MsiViewClose(handleImage);
-							MsiInterop.MsiCloseHandle(handleImage);
+							MsiInterop.MsiViewClose(componentView);
+							MsiInterop.MsiCloseHandle(componentView);
 						}
 						if (fileView != IntPtr.Zero)
 						{
 							MsiInterop.MsiViewClose(fileView);
 							MsiInterop.MsiCloseHandle(fileView);
 						}
-						if (database != IntPtr.Zero)
+						if (controlView != IntPtr.Zero)
 						{
-							MsiInterop.MsiViewClose(database);
-							MsiInterop.MsiCloseHandle(database);
+							MsiInterop.MsiViewClose(controlView);
+							MsiInterop.MsiCloseHandle(controlView);
 						}
-						if (view != IntPtr.Zero)
+						if (propertyView != IntPtr.Zero)
 						{
-							MsiInterop.MsiViewClose(view);
-							MsiInterop.MsiCloseHandle(view);
+							MsiInterop.MsiViewClose(propertyView);
+							MsiInterop.MsiCloseHandle(propertyView);
 						}
 						if (summaryInformation != IntPtr.Zero) MsiInterop.MsiCloseHandle(summaryInformation);
-						if (handle != IntPtr.Zero) MsiInterop.MsiCloseHandle(handle);						
+						if (database != IntPtr.Zero) MsiInterop.MsiCloseHandle(database);						
 					}
                 }
                 else
@@ -568,46 +568,46 @@ namespace ObroVik.IE.Wizard
 				// Scratch folder for the extracted tools, a new subfolder of the user's Documents
 				// named after the project, so that no folder of the user's is taken. It is removed
 				// again in the finally below, even when a step fails.
-				string hackDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-				if (!Directory.Exists(hackDir))
-					Directory.CreateDirectory(hackDir);
-				hackDir = Path.Combine(hackDir, project.Name.ToLowerInvariant() + "." + Path.GetRandomFileName());
-				if (Directory.Exists(hackDir))
-					Directory.Delete(hackDir, true);
-				if (!Directory.Exists(hackDir))
-					Directory.CreateDirectory(hackDir);
+				string scratchDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+				if (!Directory.Exists(scratchDir))
+					Directory.CreateDirectory(scratchDir);
+				scratchDir = Path.Combine(scratchDir, project.Name.ToLowerInvariant() + "." + Path.GetRandomFileName());
+				if (Directory.Exists(scratchDir))
+					Directory.Delete(scratchDir, true);
+				if (!Directory.Exists(scratchDir))
+					Directory.CreateDirectory(scratchDir);
 				try
 				{
-					path = Path.Combine(hackDir, "bootstrapper.exe");
+					path = Path.Combine(scratchDir, "bootstrapper.exe");
 					// Each tool is stored as a byte[] entry inside its own resource set. An
 					// existing file with the same name is overwritten.
 					ExtractResource("ObroVik.IE.Wizard.Publish.bootstrapperexe", "bootstrapper", path);
-					path = Path.Combine(hackDir, "ilasm.exe");
+					path = Path.Combine(scratchDir, "ilasm.exe");
 					ExtractResource("ObroVik.IE.Wizard.Publish.ilasmexe", "ilasm", path);
-					path = Path.Combine(hackDir, "ilasm.exe.config");
+					path = Path.Combine(scratchDir, "ilasm.exe.config");
 					ExtractResource("ObroVik.IE.Wizard.Publish.ilasmexeconfig", "ilasmconfig", path);
-					path = Path.Combine(hackDir, "fusion.dll");
+					path = Path.Combine(scratchDir, "fusion.dll");
 					ExtractResource("ObroVik.IE.Wizard.Publish.fusiondll", "fusion", path);
-					path = Path.Combine(hackDir, "ildasm.exe");
+					path = Path.Combine(scratchDir, "ildasm.exe");
 					ExtractResource("ObroVik.IE.Wizard.Publish.ildasmexe", "ildasm", path);
-					path = Path.Combine(hackDir, "ildasm.exe.config");
+					path = Path.Combine(scratchDir, "ildasm.exe.config");
 					ExtractResource("ObroVik.IE.Wizard.Publish.ildasmexeconfig", "ildasmconfig", path);
-					path = Path.Combine(hackDir, "signtool.exe");
+					path = Path.Combine(scratchDir, "signtool.exe");
 					ExtractResource("ObroVik.IE.Wizard.Publish.signtool", "signtool", path);
 
 					// Order matters here. ildasm writes bootstrapper.il and the resources file
 					// that UpdateBootstraperResources edits, and ilasm then rebuilds the launcher
-					// from both. The bare file names resolve in hackDir because ProcessFile uses
+					// from both. The bare file names resolve in scratchDir because ProcessFile uses
 					// the tool's own folder as working directory.
-					path = Path.Combine(hackDir, "ildasm.exe");
+					path = Path.Combine(scratchDir, "ildasm.exe");
 					ProcessFile(path, "bootstrapper.exe /all /unicode /output:bootstrapper.il /nobar");
 
-					UpdateBootstraperResources(hackDir);
+					UpdateBootstraperResources(scratchDir);
 
-					path = Path.Combine(hackDir, "ilasm.exe");
+					path = Path.Combine(scratchDir, "ilasm.exe");
 					ProcessFile(path, "bootstrapper.il /exe /nologo /quiet /output:\"" + exeFileName + "\"");
 
-					path = Path.Combine(hackDir, exeFileName);
+					path = Path.Combine(scratchDir, exeFileName);
 					string destPath = Path.Combine(verDir, exeFileName);
 					File.Copy(path, destPath, true);
 					// An empty password selects the constructor without one. A wrong password or
@@ -625,7 +625,7 @@ namespace ObroVik.IE.Wizard
 					// only through an exception.
 					if (ValidateCertificate(cert, certPath))
 					{
-						path = Path.Combine(hackDir, "signtool.exe");
+						path = Path.Combine(scratchDir, "signtool.exe");
 						
 						// Signs the launcher, then setup.exe and the copied installer, each only
 						// if the file exists. The two branches differ only in the /p argument.
@@ -660,7 +660,7 @@ namespace ObroVik.IE.Wizard
 				{
 					// Removes the extracted tools and intermediate IL on success and on failure
 					// alike.
-					if (Directory.Exists(hackDir)) Directory.Delete(hackDir, true);
+					if (Directory.Exists(scratchDir)) Directory.Delete(scratchDir, true);
 				}
 			}
 			catch (Exception ex)
@@ -1228,7 +1228,7 @@ namespace ObroVik.IE.Wizard
 		private unsafe byte[] CreateCertificate(CspParameters parameters)
 		{
 			SafeCertContextHandle safeCertContextHandle = SafeCertContextHandle.InvalidHandle;
-			SafeCryptProvHandle invalidHandle = SafeCryptProvHandle.InvalidHandle;
+			SafeCryptProvHandle providerHandle = SafeCryptProvHandle.InvalidHandle;
 			uint dwFlags = 0;
 
 			if ((parameters.Flags & CspProviderFlags.UseMachineKeyStore) != 0)
@@ -1236,45 +1236,45 @@ namespace ObroVik.IE.Wizard
 				dwFlags = dwFlags | CAPIBase.CRYPT_MACHINE_KEYSET;
 			}
 
-			uint notUsed = 0;
-			// The first call passes no buffer and only reports the name length in notUsed. The
+			uint nameLength = 0;
+			// The first call passes no buffer and only reports the name length in nameLength. The
 			// second call fills a buffer one character larger.
-			bool flag = CAPISafe.CryptGetDefaultProvider(1, IntPtr.Zero, 1, null, ref notUsed);
-			if (flag)
+			bool succeeded = CAPISafe.CryptGetDefaultProvider(1, IntPtr.Zero, 1, null, ref nameLength);
+			if (succeeded)
 			{
-				StringBuilder stringBuilder = new StringBuilder();
-				stringBuilder.Capacity = (int)notUsed + 1;
-				flag = CAPISafe.CryptGetDefaultProvider(1, IntPtr.Zero, 1, stringBuilder, ref notUsed);
-				parameters.ProviderName = stringBuilder.ToString();
+				StringBuilder providerName = new StringBuilder();
+				providerName.Capacity = (int)nameLength + 1;
+				succeeded = CAPISafe.CryptGetDefaultProvider(1, IntPtr.Zero, 1, providerName, ref nameLength);
+				parameters.ProviderName = providerName.ToString();
 			}
 
-			if (flag)
+			if (succeeded)
 			{
-				flag = CAPI.CryptAcquireContext(ref invalidHandle, parameters.KeyContainerName, parameters.ProviderName, (uint)parameters.ProviderType, dwFlags);
+				succeeded = CAPI.CryptAcquireContext(ref providerHandle, parameters.KeyContainerName, parameters.ProviderName, (uint)parameters.ProviderType, dwFlags);
 			}
 
 			// Runs when the default-provider lookup or the open of an existing container failed.
 			// It retries with CRYPT_NEWKEYSET under the same container name. If the lookup failed,
 			// ProviderName keeps whatever value it already had.
-			if (!flag)
+			if (!succeeded)
 			{
-				flag = CAPI.CryptAcquireContext(ref invalidHandle, parameters.KeyContainerName, parameters.ProviderName, (uint)parameters.ProviderType, dwFlags | CAPIBase.CRYPT_NEWKEYSET);
+				succeeded = CAPI.CryptAcquireContext(ref providerHandle, parameters.KeyContainerName, parameters.ProviderName, (uint)parameters.ProviderType, dwFlags | CAPIBase.CRYPT_NEWKEYSET);
 			}
 
-			if (!flag)
+			if (!succeeded)
 			{
 				throw new CryptographicException(Marshal.GetLastWin32Error());
 			}
-			SafeCryptProvHandle ph = SafeCryptProvHandle.InvalidHandle;
+			SafeCryptProvHandle keyHandle = SafeCryptProvHandle.InvalidHandle;
 			// CRYPT_EXPORTABLE is required, or Export(Pfx) below cannot include the private key.
-			flag = CAPISafe.CryptGenKey(invalidHandle, (uint)parameters.KeyNumber, CAPIBase.CRYPT_EXPORTABLE, ref ph);
-			if (!flag)
+			succeeded = CAPISafe.CryptGenKey(providerHandle, (uint)parameters.KeyNumber, CAPIBase.CRYPT_EXPORTABLE, ref keyHandle);
+			if (!succeeded)
 			{
 				throw new CryptographicException(Marshal.GetLastWin32Error());
 			}
 			// Only the key handle is released here. The key itself stays in the container, and
 			// CertCreateSelfSignCertificate reaches it through the provider handle.
-			CAPISafe.CryptDestroyKey(ph);
+			CAPISafe.CryptDestroyKey(keyHandle);
 			// Links the new certificate context to the container key, so the exported PFX carries
 			// that private key.
 			CAPIBase.CRYPT_KEY_PROV_INFO cryptKeyProvInfo = new CAPIBase.CRYPT_KEY_PROV_INFO();
@@ -1283,17 +1283,17 @@ namespace ObroVik.IE.Wizard
 			cryptKeyProvInfo.dwProvType = (uint)parameters.ProviderType;
 			cryptKeyProvInfo.dwKeySpec = (uint)parameters.KeyNumber;
 			cryptKeyProvInfo.dwFlags = ((parameters.Flags & CspProviderFlags.UseMachineKeyStore) == CspProviderFlags.UseMachineKeyStore) ? CAPIBase.CRYPT_MACHINE_KEYSET : 0u;
-			SafeLocalAllocHandle safeLocalAllocHandle = CAPI.LocalAlloc(CAPIBase.LPTR, (uint)Marshal.SizeOf(typeof(CAPIBase.CRYPT_KEY_PROV_INFO)));
-			Marshal.StructureToPtr(cryptKeyProvInfo, safeLocalAllocHandle.DangerousGetHandle(), fDeleteOld: false);
+			SafeLocalAllocHandle keyProvInfoHandle = CAPI.LocalAlloc(CAPIBase.LPTR, (uint)Marshal.SizeOf(typeof(CAPIBase.CRYPT_KEY_PROV_INFO)));
+			Marshal.StructureToPtr(cryptKeyProvInfo, keyProvInfoHandle.DangerousGetHandle(), fDeleteOld: false);
 			CAPIBase.CRYPT_ALGORITHM_IDENTIFIER cryptAlgoIdentifier = default(CAPIBase.CRYPT_ALGORITHM_IDENTIFIER);
 			cryptAlgoIdentifier.pszObjId = "1.3.14.3.2.29";
-			SafeLocalAllocHandle safeLocalAllocHandle2 = CAPI.LocalAlloc(CAPIBase.LPTR, (uint)Marshal.SizeOf(typeof(CAPIBase.CRYPT_ALGORITHM_IDENTIFIER)));
-			Marshal.StructureToPtr(cryptAlgoIdentifier, safeLocalAllocHandle2.DangerousGetHandle(), fDeleteOld: false);
+			SafeLocalAllocHandle signatureAlgorithmHandle = CAPI.LocalAlloc(CAPIBase.LPTR, (uint)Marshal.SizeOf(typeof(CAPIBase.CRYPT_ALGORITHM_IDENTIFIER)));
+			Marshal.StructureToPtr(cryptAlgoIdentifier, signatureAlgorithmHandle.DangerousGetHandle(), fDeleteOld: false);
 			// The only enhanced key usage written into the certificate. The extension is marked
 			// non-critical.
-			Oid oid_1 = new Oid("1.3.6.1.5.5.7.3.3");
+			Oid codeSigningOid = new Oid("1.3.6.1.5.5.7.3.3");
 			OidCollection oidCollection = new OidCollection();
-			oidCollection.Add(oid_1);
+			oidCollection.Add(codeSigningOid);
 			X509EnhancedKeyUsageExtension x509EnhancedKeyUsageExtension = new X509EnhancedKeyUsageExtension(oidCollection, critical: false);
 			CAPIBase.CERT_EXTENSION certExtension = default(CAPIBase.CERT_EXTENSION);
 			certExtension.fCritical = x509EnhancedKeyUsageExtension.Critical;
@@ -1306,14 +1306,14 @@ namespace ObroVik.IE.Wizard
 			IntPtr _rgExtension = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CAPIBase.CERT_EXTENSION)));
 			Marshal.StructureToPtr(certExtension, _rgExtension, fDeleteOld: false);
 			certExtensions.rgExtension = _rgExtension;
-			IntPtr intPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CAPIBase.CERT_EXTENSIONS)));
-			Marshal.StructureToPtr(certExtensions, intPtr, fDeleteOld: false);
+			IntPtr extensionsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CAPIBase.CERT_EXTENSIONS)));
+			Marshal.StructureToPtr(certExtensions, extensionsPtr, fDeleteOld: false);
 			CAPIBase.SYSTEMTIME systemTime = default(CAPIBase.SYSTEMTIME);
 			systemTime.wYear = 2039;
 			systemTime.wMonth = 1;
 			systemTime.wDay = 2;
-			IntPtr intPtr2 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CAPIBase.SYSTEMTIME)));
-			Marshal.StructureToPtr(systemTime, intPtr2, fDeleteOld: false);
+			IntPtr endTimePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CAPIBase.SYSTEMTIME)));
+			Marshal.StructureToPtr(systemTime, endTimePtr, fDeleteOld: false);
 			X500DistinguishedName x500DistinguishedName = new X500DistinguishedName("cn=" + parameters.KeyContainerName);
 			CAPIBase.CRYPTOAPI_BLOB cryptBlobNameAsn;
 			// RawData is pinned only inside this block, so the blob's pbData must not be used
@@ -1323,31 +1323,31 @@ namespace ObroVik.IE.Wizard
 				cryptBlobNameAsn = default(CAPIBase.CRYPTOAPI_BLOB);
 				cryptBlobNameAsn.cbData = (uint)x500DistinguishedName.RawData.Length;
 				cryptBlobNameAsn.pbData = new IntPtr(ptr);
-				safeCertContextHandle = CAPIUnsafe.CertCreateSelfSignCertificate(invalidHandle, new IntPtr(&cryptBlobNameAsn), 0u, safeLocalAllocHandle.DangerousGetHandle(), safeLocalAllocHandle2.DangerousGetHandle(), IntPtr.Zero, intPtr2, intPtr);
+				safeCertContextHandle = CAPIUnsafe.CertCreateSelfSignCertificate(providerHandle, new IntPtr(&cryptBlobNameAsn), 0u, keyProvInfoHandle.DangerousGetHandle(), signatureAlgorithmHandle.DangerousGetHandle(), IntPtr.Zero, endTimePtr, extensionsPtr);
 			}
 			// The unmanaged copies are freed whether or not the call succeeded. The result is
 			// checked only afterwards.
-			Marshal.FreeHGlobal(intPtr2);
-			Marshal.FreeHGlobal(intPtr);
+			Marshal.FreeHGlobal(endTimePtr);
+			Marshal.FreeHGlobal(extensionsPtr);
 			Marshal.FreeHGlobal(_rgExtension);
 			Marshal.FreeHGlobal(certExtension.Value.pbData);
-			Marshal.DestroyStructure(safeLocalAllocHandle.DangerousGetHandle(),typeof(CAPIBase.CRYPT_KEY_PROV_INFO));
-			safeLocalAllocHandle.Dispose();
-			Marshal.DestroyStructure(safeLocalAllocHandle2.DangerousGetHandle(), typeof(CAPIBase.CRYPT_ALGORITHM_IDENTIFIER));
-			safeLocalAllocHandle2.Dispose();
+			Marshal.DestroyStructure(keyProvInfoHandle.DangerousGetHandle(),typeof(CAPIBase.CRYPT_KEY_PROV_INFO));
+			keyProvInfoHandle.Dispose();
+			Marshal.DestroyStructure(signatureAlgorithmHandle.DangerousGetHandle(), typeof(CAPIBase.CRYPT_ALGORITHM_IDENTIFIER));
+			signatureAlgorithmHandle.Dispose();
 			if (safeCertContextHandle == null || safeCertContextHandle.IsInvalid)
 			{
 				throw new CryptographicException(Marshal.GetLastWin32Error());
 			}
-			X509Certificate2 c = new X509Certificate2(safeCertContextHandle.DangerousGetHandle());
-			X509Certificate2Collection certColl = new X509Certificate2Collection(new X509Certificate2[]{c});
+			X509Certificate2 certificate = new X509Certificate2(safeCertContextHandle.DangerousGetHandle());
+			X509Certificate2Collection certColl = new X509Certificate2Collection(new X509Certificate2[]{certificate});
 			// Exported without a password.
 			byte[] result = certColl.Export(X509ContentType.Pfx);
 			safeCertContextHandle.Dispose();
 			// Deleting the keyset removes the key from the machine, which leaves the returned PFX
 			// as its only copy. If this call fails it throws, and the exported bytes are never
 			// returned.
-			if (!CAPI.CryptAcquireContext(ref invalidHandle, parameters.KeyContainerName, parameters.ProviderName, (uint)parameters.ProviderType, dwFlags | CAPIBase.CRYPT_DELETEKEYSET))
+			if (!CAPI.CryptAcquireContext(ref providerHandle, parameters.KeyContainerName, parameters.ProviderName, (uint)parameters.ProviderType, dwFlags | CAPIBase.CRYPT_DELETEKEYSET))
 			{
 				throw new CryptographicException(Marshal.GetLastWin32Error());
 			}
