@@ -329,7 +329,7 @@ namespace ObroVik.Projects.Common
 		#region Static methods
 
 		/// <summary>
-		/// Reports whether the project is set to register its output; only the marker-line Chromе
+		/// Reports whether the project is set to register its output; only the marker-line Chrome
 		/// path and VC projects are read, every other case is false.
 		/// </summary>
 		private bool GetRegisterOutputState()
@@ -408,14 +408,14 @@ namespace ObroVik.Projects.Common
 				XmlElement root = doc.DocumentElement;
 				if(root != null)
 				{
-					XmlElement element1 = root["assemblyIdentity"];
-					if(element1 != null)
+					XmlElement identity = root["assemblyIdentity"];
+					if(identity != null)
 					{
-						XmlAttribute attr1 = element1.Attributes["name"];
-						if(attr1 != null)
+						XmlAttribute attr = identity.Attributes["name"];
+						if(attr != null)
 						{
 							string[] splitValue;
-							splitValue = attr1.Value.Split(new char[] {','});
+							splitValue = attr.Value.Split(new char[] {','});
 							if(splitValue.Length == 1)
 							{
 								storedAssemblyName = splitValue[0].Trim();
@@ -430,10 +430,10 @@ namespace ObroVik.Projects.Common
 								}
 							}
 						}
-						attr1 = element1.Attributes["xllClass"];
-						if(attr1 != null)
+						attr = identity.Attributes["xllClass"];
+						if(attr != null)
 						{
-							storedXllClass = attr1.Value;
+							storedXllClass = attr.Value;
 						}
 					}
 				}
@@ -658,29 +658,29 @@ namespace ObroVik.Projects.Common
 				XmlElement root = doc.DocumentElement;
 				if(root != null)
 				{
-					XmlElement element1 = root["assemblyIdentity"];
-					if(element1 != null)
+					XmlElement identity = root["assemblyIdentity"];
+					if(identity != null)
 					{
-						XmlAttribute attr1 = element1.Attributes["name"];
-						if(attr1 != null)
+						XmlAttribute attr = identity.Attributes["name"];
+						if(attr != null)
 						{
 							string[] splitValue;
-							splitValue = attr1.Value.Split(new char[] {','});
+							splitValue = attr.Value.Split(new char[] {','});
 							if(splitValue.Length >= 1)
 							{
 								// An empty token writes the plain assembly name; otherwise the
 								// name and token are written as "Name, PublicKeyToken=token".
 								// Errors leave the file unchanged and are ignored.
 								if(publicToken == string.Empty)
-									attr1.Value = assemblyName;
+									attr.Value = assemblyName;
 								else
-									attr1.Value = assemblyName + ", PublicKeyToken=" + publicToken;
+									attr.Value = assemblyName + ", PublicKeyToken=" + publicToken;
 							}
 						}
-						attr1 = element1.Attributes["xllClass"];
-						if(attr1 != null)
+						attr = identity.Attributes["xllClass"];
+						if(attr != null)
 						{
-							attr1.Value = xllClass;
+							attr.Value = xllClass;
 						}
 					}
 				}
@@ -722,19 +722,19 @@ namespace ObroVik.Projects.Common
 			if(searchForXll)
 			{
 				Type[] types = assembly.GetExportedTypes();
-				Type baseType;
+				Type type;
 				string obdelixBaseType;
 				for (int i = 0; i < types.Length; i++)
 				{
-					baseType = types[i];
-					if(baseType.IsClass)
+					type = types[i];
+					if(type.IsClass)
 					{
-						if (baseType.BaseType == null)
+						if (type.BaseType == null)
 							continue;
-						obdelixBaseType = baseType.BaseType.Name;
+						obdelixBaseType = type.BaseType.Name;
 						if (Utilities.IndexOfOBDELIXString(obdelixBaseType, "ADXXLLModule") >= 0)
 						{
-							xllClass = baseType.FullName;
+							xllClass = type.FullName;
 							break;
 						}
 					}
@@ -1080,13 +1080,13 @@ namespace ObroVik.Projects.Common
 					string assemblyName;
 					assemblyName = Path.GetFileNameWithoutExtension(primaryOutput);
 					//
-					Assembly sample1Assembly = null;
+					Assembly assembly = null;
 					try
 					{
-						sample1Assembly = Assembly.LoadFile(primaryOutput);
+						assembly = Assembly.LoadFile(primaryOutput);
 						// The XLL class is searched for only when the loader manifest already
 						// named one.
-						Registrator.GetPublicToken(sample1Assembly, manifestXllClass != string.Empty, ref publicToken, ref xllClass);
+						Registrator.GetPublicToken(assembly, manifestXllClass != string.Empty, ref publicToken, ref xllClass);
 						// The manifests are rewritten only when the class, token or assembly name
 						// differ from what was read before the build, both in the output folder
 						// and in the project Loader folder.
@@ -1123,14 +1123,14 @@ namespace ObroVik.Projects.Common
 							// perform it.
 							if(registerOutputState) //register the managed primary output
 							{
-								reg.RegisterAssembly(sample1Assembly, AssemblyRegistrationFlags.SetCodeBase);
+								reg.RegisterAssembly(assembly, AssemblyRegistrationFlags.SetCodeBase);
 							}
 						}
 						if(mode != BuildMode.Unknown)
 						{
 							Module mod;
 							Type type;
-							Module[] modules = sample1Assembly.GetModules();
+							Module[] modules = assembly.GetModules();
 							foreach (Module module in modules)
 							{
 								mod = module;
@@ -1169,7 +1169,7 @@ namespace ObroVik.Projects.Common
 					}
 					finally
 					{
-						sample1Assembly = null;
+						assembly = null;
 					}
 				}
 				else if(prjRtmType == OBDELIXRuntimeType.VSTOCompatible)
