@@ -670,7 +670,7 @@ namespace ObroVik.IE.Wizard
         {
             DeployPluginsLib80.IVsdDeployable setupProject = project.Object as DeployPluginsLib80.IVsdDeployable;
             object file;
-            object obj = null;
+            object regextEntry = null;
             DeployPluginsLib80.VsdFile vsdFile = null;
             DeployPluginsLib80.VsdFile registratorFile = null;
             DeployPluginsLib80.VsdAssembly vsdAssembly = null;
@@ -691,7 +691,7 @@ namespace ObroVik.IE.Wizard
                         }
                         else if (Utilities.CompareOBDELIXStrings(Path.GetFileName(vsdFile.SourcePath), "adxregext.exe"))
                         {
-                            obj = vsdFile;
+                            regextEntry = vsdFile;
                         }
                         else if (Utilities.CompareOBDELIXStrings(Path.GetFileName(vsdFile.SourcePath), "adxloader.dll"))
                         {
@@ -704,18 +704,18 @@ namespace ObroVik.IE.Wizard
                         vsdAssembly = file as DeployPluginsLib80.VsdAssembly;
                         if (Utilities.CompareOBDELIXStrings(Path.GetFileName(vsdAssembly.SourcePath), "adxregext.exe"))
                         {
-                            obj = vsdAssembly;
+                            regextEntry = vsdAssembly;
                         }
                     }
                 }
                 // Only the last adxregext entry found is removed, and only after enumeration has
                 // finished, so the collection is not changed while it is being enumerated.
-                if (obj != null)
-                    filesPlugin.Items.RemoveObject(obj);
+                if (regextEntry != null)
+                    filesPlugin.Items.RemoveObject(regextEntry);
             }
             string privileges;
             string actionFile;
-            string sKey = string.Empty;
+            string privilegeLevel = string.Empty;
             DeployPluginsLib80.VsdCustomAction customAction = null;
             DeployPluginsLib80.IVsdCustomActionPlugIn caPlugin = setupProject.PlugIns.Item("CustomAction") as DeployPluginsLib80.IVsdCustomActionPlugIn;
             if (caPlugin != null)
@@ -742,12 +742,12 @@ namespace ObroVik.IE.Wizard
                                     privileges = customAction.Arguments;
                                 // The privilege level is taken from the first matching action that
                                 // names one, and later actions do not override it.
-                                if (string.IsNullOrEmpty(sKey))
+                                if (string.IsNullOrEmpty(privilegeLevel))
                                 {
                                     if (Utilities.IndexOfOBDELIXString(privileges, "/privileges=admin") >= 0)
-                                        sKey = "admin";
+                                        privilegeLevel = "admin";
                                     else if (Utilities.IndexOfOBDELIXString(privileges, "/privileges=user") >= 0)
-                                        sKey = "user";
+                                        privilegeLevel = "user";
                                 }
                                 int startInd = Utilities.IndexOfOBDELIXString(privileges, @"[TARGETDIR]\");
                                 // A position of 0 is treated as not found, the same as -1.
@@ -770,10 +770,10 @@ namespace ObroVik.IE.Wizard
                     }
                 }
             }
-            if (!string.IsNullOrEmpty(sKey))
+            if (!string.IsNullOrEmpty(privilegeLevel))
             {
                 // Anything other than "admin" selects the per-user path.
-                bool asAdmin = Utilities.CompareOBDELIXStrings(sKey, "admin"); // default - per-user
+                bool asAdmin = Utilities.CompareOBDELIXStrings(privilegeLevel, "admin"); // default - per-user
                 DeployPluginsLib80.IVsdProductPlugIn prodPlugin = setupProject.PlugIns.Item("Product") as DeployPluginsLib80.IVsdProductPlugIn;
                 if (prodPlugin != null)
                 {
@@ -792,22 +792,21 @@ namespace ObroVik.IE.Wizard
             // prevents duplicates but also skips any name that merely occurs as text.
             if (Utilities.IndexOfOBDELIXString(xmlStr, Path.GetFileName(fileName)) == -1)
             {
-                string ID1 = System.Guid.NewGuid().ToString("N").ToUpper();
-                string Component = string.Empty;
+                string entryId = System.Guid.NewGuid().ToString("N").ToUpper();
                 string asmDisplayName = Path.GetFileNameWithoutExtension(fileName);
                 StringBuilder component = new StringBuilder();
 
                 StringBuilder ownerKey = new StringBuilder();
                 ownerKey.Append("\r\n	\"Entry\"");
                 ownerKey.Append("\r\n	{");
-                ownerKey.Append("\r\n	\"MsmKey\" = \"8:_" + ID1 + "\"");
+                ownerKey.Append("\r\n	\"MsmKey\" = \"8:_" + entryId + "\"");
                 ownerKey.Append("\r\n	\"OwnerKey\" = \"8:_UNDEFINED\"");
                 ownerKey.Append("\r\n	\"MsmSig\" = \"8:_UNDEFINED\"");
                 ownerKey.Append("\r\n	}");
                 ownerKey.Append("\r\n	\"Entry\"");
                 ownerKey.Append("\r\n	{");
                 ownerKey.Append("\r\n	\"MsmKey\" = \"8:_UNDEFINED\"");
-                ownerKey.Append("\r\n	\"OwnerKey\" = \"8:_" + ID1 + "\"");
+                ownerKey.Append("\r\n	\"OwnerKey\" = \"8:_" + entryId + "\"");
                 ownerKey.Append("\r\n	\"MsmSig\" = \"8:_UNDEFINED\"");
                 ownerKey.Append("\r\n	}");
 
@@ -823,16 +822,16 @@ namespace ObroVik.IE.Wizard
                 // The folder id is read just after the output group key and a separator character.
                 // The read takes one more character than the generated id.
                 nEnd = Utilities.IndexOfOBDELIXString(xmlStr, nStart, OutputGroup_0_Key) + OutputGroup_0_Key.Length + 1;
-                string strFolder = xmlStr.Substring(nEnd, ID1.Length + 1);
+                string strFolder = xmlStr.Substring(nEnd, entryId.Length + 1);
 
-                component.Append("\r\n	    \"{9F6F8455-1EF1-4B85-886A-4223BCC8E7F7}:_" + ID1 + "\"");
+                component.Append("\r\n	    \"{9F6F8455-1EF1-4B85-886A-4223BCC8E7F7}:_" + entryId + "\"");
                 component.Append("\r\n	    {");
                 component.Append("\r\n	    \"AssemblyRegister\" = \"3:1\"");
                 component.Append("\r\n	    \"AssemblyIsInGAC\" = \"11:FALSE\"");
                 component.Append("\r\n	    \"AssemblyAsmDisplayName\" = \"8:" + asmDisplayName + "\"");
                 component.Append("\r\n	        \"ScatterAssemblies\"");
                 component.Append("\r\n	        {");
-                component.Append("\r\n	            \"_" + ID1 + "\"");
+                component.Append("\r\n	            \"_" + entryId + "\"");
                 component.Append("\r\n	            {");
                 component.Append("\r\n	            \"Name\" = \"8:" + Path.GetFileName(fileName) + "\"");
                 component.Append("\r\n	            \"Attributes\" = \"3:512\"");
@@ -873,20 +872,20 @@ namespace ObroVik.IE.Wizard
             string xmlStr = sbXml.ToString();
             if (Utilities.IndexOfOBDELIXString(xmlStr, Path.GetFileName(fileName)) == -1)
             {
-                string ID1 = System.Guid.NewGuid().ToString("N").ToUpper();
+                string entryId = System.Guid.NewGuid().ToString("N").ToUpper();
                 StringBuilder component = new StringBuilder();
 
                 StringBuilder ownerKey = new StringBuilder();
                 ownerKey.Append("\r\n	\"Entry\"");
                 ownerKey.Append("\r\n	{");
-                ownerKey.Append("\r\n	\"MsmKey\" = \"8:_" + ID1 + "\"");
+                ownerKey.Append("\r\n	\"MsmKey\" = \"8:_" + entryId + "\"");
                 ownerKey.Append("\r\n	\"OwnerKey\" = \"8:_UNDEFINED\"");
                 ownerKey.Append("\r\n	\"MsmSig\" = \"8:_UNDEFINED\"");
                 ownerKey.Append("\r\n	}");
                 ownerKey.Append("\r\n	\"Entry\"");
                 ownerKey.Append("\r\n	{");
                 ownerKey.Append("\r\n	\"MsmKey\" = \"8:_UNDEFINED\"");
-                ownerKey.Append("\r\n	\"OwnerKey\" = \"8:_" + ID1 + "\"");
+                ownerKey.Append("\r\n	\"OwnerKey\" = \"8:_" + entryId + "\"");
                 ownerKey.Append("\r\n	\"MsmSig\" = \"8:_UNDEFINED\"");
                 ownerKey.Append("\r\n	}");
 
@@ -900,9 +899,9 @@ namespace ObroVik.IE.Wizard
                 nStart = Utilities.IndexOfOBDELIXString(xmlStr, @"""Folder""");
                 nEnd = Utilities.IndexOfOBDELIXString(xmlStr, nStart, OutputGroup_0_Key) + OutputGroup_0_Key.Length + 1;
                 // The folder id is read the same way as in AddAssembly.
-                string strFolder = xmlStr.Substring(nEnd, ID1.Length + 1);
+                string strFolder = xmlStr.Substring(nEnd, entryId.Length + 1);
 
-                component.Append("\r\n	    \"{1FB2D0AE-D3B9-43D4-B9DD-F88EC61E35DE}:_" + ID1 + "\"");
+                component.Append("\r\n	    \"{1FB2D0AE-D3B9-43D4-B9DD-F88EC61E35DE}:_" + entryId + "\"");
                 component.Append("\r\n	    {");
                 component.Append("\r\n	    \"SourcePath\" = \"8:" + fileName.Replace(@"\", @"\\") + "\"");
                 component.Append("\r\n	    \"TargetName\" = \"8:" + Path.GetFileName(fileName) + "\"");
