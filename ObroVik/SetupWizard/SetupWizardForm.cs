@@ -805,10 +805,10 @@ namespace ObroVik.SetupWizard
 
                 DeployPluginsLib80.VsdFolder folderItem = null;
                 DeployPluginsLib80.VsdFolder targetFolder = null;
-                DeployPluginsLib80.IVsdFolderPlugIn folderPiuginsItems = compiledProject.PlugIns.Item("Folder") as DeployPluginsLib80.IVsdFolderPlugIn;
-                if (folderPiuginsItems != null)
+                DeployPluginsLib80.IVsdFolderPlugIn folderPlugin = compiledProject.PlugIns.Item("Folder") as DeployPluginsLib80.IVsdFolderPlugIn;
+                if (folderPlugin != null)
                 {
-                    foreach (object item in folderPiuginsItems.Items)
+                    foreach (object item in folderPlugin.Items)
                     {
                         folderItem = item as DeployPluginsLib80.VsdFolder;
                         if (folderItem is DeployPluginsLib80.IVsdTargetFolder)
@@ -1024,12 +1024,12 @@ namespace ObroVik.SetupWizard
             // The file postfix wraps the LCID in parentheses and the path postfix is the bare
             // LCID. For example, 1033 gives "(1033)" and "1033", and the invariant culture gives
             // "(0)" and "0".
-            string lcidVersion = this.cmbCultures.SelectedItem.Equals(System.Globalization.CultureInfo.InvariantCulture) ?
+            string lcidFilePostfix = this.cmbCultures.SelectedItem.Equals(System.Globalization.CultureInfo.InvariantCulture) ?
                 "(0)" : "(" + (this.cmbCultures.SelectedItem as System.Globalization.CultureInfo).LCID.ToString() + ")";
-            string lcidVersion2 = this.cmbCultures.SelectedItem.Equals(System.Globalization.CultureInfo.InvariantCulture) ?
+            string lcidPathPostfix = this.cmbCultures.SelectedItem.Equals(System.Globalization.CultureInfo.InvariantCulture) ?
                 "0" : (this.cmbCultures.SelectedItem as System.Globalization.CultureInfo).LCID.ToString();
-            this.filePostfix = lcidVersion;
-            this.pathPostfix = lcidVersion2;
+            this.filePostfix = lcidFilePostfix;
+            this.pathPostfix = lcidPathPostfix;
             
             UpdateOutputs(previousFilePostfix, previousPathPostfix);
         }
